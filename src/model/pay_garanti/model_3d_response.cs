@@ -1,0 +1,147 @@
+using DORROLOR.business;
+using System;
+using System.Collections.Generic;
+
+namespace DORROLOR.model.pay_garanti
+{
+    public class model_3d_response
+    {
+        public model_3d_response() { }
+        /// <summary>
+        /// Keys read before the try block are required and throw KeyNotFoundException if missing.
+        /// </summary>
+        public model_3d_response(Dictionary<string, string> dic) {
+            terminalid = dic["terminalid"];
+            mdstatus = dic["mdstatus"];
+            mderrormessage = dic["mderrormessage"];
+            oid = dic["oid"];
+            response = dic["response"];
+            errmsg = dic["errmsg"];
+            procreturncode = dic["procreturncode"];
+            clientid = dic["clientid"];
+            txncurrencycode = dic["txncurrencycode"];
+            errorurl = dic["errorurl"];
+            txninstallmentcount = dic["txninstallmentcount"];
+            customeremailaddress = dic["customeremailaddress"];
+            successurl = dic["successurl"];
+            terminalprovisionpassword = dic["terminalprovisionpassword"];
+            terminaluserid = dic["terminaluserid"];
+            terminalmerchantid = dic["terminalmerchantid"];
+            terminalprovuserid = dic["terminalprovuserid"];
+            txnamount = dic["txnamount"];
+            mode = dic["mode"];
+            secure3dsecuritylevel = dic["secure3dsecuritylevel"];
+            orderid = dic["orderid"];
+            customeripaddress = dic["customeripaddress"];
+            secure3dhash = dic["secure3dhash"];
+            companyname = dic["companyname"];
+            txntype = dic["txntype"];
+            apiversion = dic["apiversion"];
+            lang = dic["lang"];
+            // Any missing key stops the block there, so this field and every later one stays null.
+            try
+            {
+                eci = dic["eci"];
+                cavv = dic["cavv"];
+                xid = dic["xid"];
+                md = dic["md"];
+                hash = dic["hash"];
+                authcode = dic["authcode"];
+                version = dic["version"];
+                paressyntaxok = dic["paressyntaxok"];
+                paresverified = dic["paresverified"];
+                txnstatus = dic["txnstatus"];
+                ireqcode = dic["ireqcode"];
+                ireqdetail = dic["ireqdetail"];
+                vendorcode = dic["vendorcode"];
+                cavvalgorithm = dic["cavvalgorithm"];
+                hostmsg = dic["hostmsg"];
+                transid = dic["transid"];
+                hostrefnum = dic["hostrefnum"];
+                rnd = dic["rnd"];
+                hashparams = dic["hashparams"];
+                hashparamsval = dic["hashparamsval"];
+                MaskedPan = dic["MaskedPan"];
+            }
+            catch (Exception)
+            {
+
+            }
+
+
+    }
+
+        public string terminalid { get; set; }
+        public string xid { get; set; }
+        public string mdstatus { get; set; }
+        public string mderrormessage { get; set; }
+        public string txnstatus { get; set; }
+        public string eci { get; set; }
+        public string cavv { get; set; }
+        public string paressyntaxok { get; set; }
+        public string paresverified { get; set; }
+        public string version { get; set; }
+        public string ireqcode { get; set; }
+        public string ireqdetail { get; set; }
+        public string txninstallmentcount { get; set; }
+        public string vendorcode { get; set; }
+        public string cavvalgorithm { get; set; }
+        public string md { get; set; }
+        public string oid { get; set; }
+        public string authcode { get; set; }
+        public string response { get; set; }
+        public string errmsg { get; set; }
+        public string hostmsg { get; set; }
+        public string procreturncode { get; set; }
+        public string transid { get; set; }
+        public string hostrefnum { get; set; }
+        public string rnd { get; set; }
+        public string hash { get; set; }
+        public string hashparams { get; set; }
+        public string hashparamsval { get; set; }
+        public string clientid { get; set; }
+        public string MaskedPan { get; set; }
+        public string txncurrencycode { get; set; }
+        public string errorurl { get; set; }
+        public string customeremailaddress { get; set; }
+        public string successurl { get; set; }
+        public string terminalprovisionpassword { get; set; }
+        public string terminaluserid { get; set; }
+        public string terminalmerchantid { get; set; }
+        public string terminalprovuserid { get; set; }
+        public string txnamount { get; set; }
+        public string mode { get; set; }
+        public string secure3dsecuritylevel { get; set; }
+        public string orderid { get; set; }
+        public string customeripaddress { get; set; }
+        public string secure3dhash { get; set; }
+        public string companyname { get; set; }
+        public string txntype { get; set; }
+        public string amount { get; set; }
+        public string apiversion { get; set; }
+        public string lang { get; set; }
+
+        /// <summary>
+        /// The reply hash is built from a different field order than the request hash: orderid,
+        /// terminalid, amount, then the hashed password.
+        /// </summary>
+        public string hash_calc(string amount)
+        {
+            var t1 = _io._config_value("pay_garanti_provisionpassword");
+            var t2 = _io._config_value("pay_garanti_storekey");
+            // The same "0"-prefixed terminal id derivation as the request, so the two must stay in
+            // step.
+            var t3 = "0" + this.terminalid;
+
+            var t4 = stringify.sha1(t1 + t3).ToUpper();
+            string storeKey = t2;
+
+            // Uses the amount passed in rather than txnamount from the reply, so the caller
+            // chooses which amount is checked.
+            string hashstr = orderid + terminalid + amount +t4;
+            string hash = stringify.sha1(hashstr).ToUpper();
+            return hash;
+        }
+    }
+
+}
