@@ -14,7 +14,7 @@ namespace DORROLOR.business
         /// Null entries are skipped and the rest are joined with no delimiter, so ["ab","c"] and
         /// ["a","bc"] give the same hash. The result is 64 lowercase hex characters.
         /// </summary>
-        public static string sha256(string[] parameters)
+        public static string sha256(params string[] parameters)
         {
             string par = "";
             foreach (var s in parameters)

@@ -11,7 +11,6 @@ using DORROLOR.model;
 using Newtonsoft.Json;
 
 using DORROLOR.business;
-using DORROLOR.model.response;
 using DORROLOR.model.dto;
 
 namespace DORROLOR.ctrl
@@ -48,7 +47,7 @@ namespace DORROLOR.ctrl
 
                 var ambar = data._AMBARLAR.get_(KULLANICI.DEPO_ID);
                 string stok_depo = ambar.ACIKLAMASI;
-                string adres_sayimi = ambar.ADRESLEMELI_TAKIP;
+                bool adres_sayimi = ambar.ADRESLEMELI_TAKIP;
 
                 model.user result = new model.user(KULLANICI.ID, KULLANICI.UNVAN, res_FIRMALAR["FIRMA_UNVANI"].ToString(), stok_depo, adres_sayimi, business.stringify.token(KULLANICI.ID), KULLANICI.CARI_ID, KULLANICI.MAIL_ADRESI, KULLANICI.AVATAR, KULLANICI.TURU, KULLANICI.ADMIN_);
 
@@ -84,7 +83,7 @@ namespace DORROLOR.ctrl
 
             var ambar = data._AMBARLAR.get_(KULLANICI.DEPO_ID);
             string stok_depo = ambar.ACIKLAMASI;
-            string adres_sayimi = ambar.ADRESLEMELI_TAKIP;
+            bool adres_sayimi = ambar.ADRESLEMELI_TAKIP;
 
             model.user result = new model.user(KULLANICI.ID, KULLANICI.UNVAN, res_FIRMALAR["FIRMA_UNVANI"].ToString(), stok_depo, adres_sayimi, business.stringify.token(KULLANICI.ID), KULLANICI.CARI_ID, KULLANICI.MAIL_ADRESI, KULLANICI.AVATAR, KULLANICI.TURU, KULLANICI.ADMIN_);
 

@@ -549,7 +549,7 @@ namespace DORROLOR.ctrl
             kodu = kodu.Replace("qrbox-vendor.example/boxqr/", "");
             try
             {
-                AYIRMA _AYIRMA = _AYIRMA.get_(_FIRMA.KODU, depo_id, kodu);
+                AYIRMA _AYIRMA = data._AYIRMA.get_(_FIRMA.KODU, depo_id, kodu);
                 if (_AYIRMA != null)
                 {
                     if (!_AYIRMA.VARMI)

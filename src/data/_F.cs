@@ -8,7 +8,7 @@ using DORROLOR.db;
 using DORROLOR.business;
 using DORROLOR.model;
 using DORROLOR.model.dto;
-using static DORROLOR.ctrl;
+using DORROLOR.ctrl;
 
 namespace DORROLOR.data
 {
@@ -369,7 +369,7 @@ namespace DORROLOR.data
 
             var g = FSATIRs.Where(
                 x => FSATIRs_db.Any(y => x.ITEM_ID == y.ITEM_ID && x.BIRIM_ID == y.BIRIM_ID)
-            ).GroupBy(x => new e<int, int>(x.ITEM_ID, x.BIRIM_ID));
+            ).GroupBy(x => new { x.ITEM_ID, x.BIRIM_ID });
 
             if (g.Count() != FSATIRs_db.Count())
             {

@@ -226,7 +226,7 @@ namespace DORROLOR.data
             return q.Select(x => new MALZEME_DTO_STEEL(x)).ToList();
         }
 
-        public static double get_QTY(string firma_kod, int ITEM_ID, int AMBAR_ID, int? ADRESID, string LOT_NO)
+        public static double get_QTY(string firma_kod, int ITEM_ID, int AMBAR_ID, int? ADRESID, string LOT_NO = null)
         {
             ADRES_MALZEME ADRES_MALZEME = new ADRES_MALZEME();
             AMBAR_QUANTITY AMBAR_QUANTITY = new AMBAR_QUANTITY();

@@ -1,7 +1,6 @@
 using DORROLOR.db;
 using DORROLOR.model;
 using DORROLOR.model.dto;
-using DORROLOR.tools;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,5 @@
 using DORROLOR.db;
 using DORROLOR.model;
-using DORROLOR.tools;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace DORROLOR.model
 {
-    public class dto
+    namespace dto
     {
         /// <summary>
         /// Result envelope returned to callers; a new instance starts with success false, an empty
@@ -28,7 +28,7 @@ namespace DORROLOR.model
             /// "" instead of "200" unless a code is passed; callers reading code must not assume
             /// "200" here.
             /// </summary>
-            public msg(bool success, string str, string data = "", string code = "", int n =0)
+            public msg(bool success, string str = "", string data = "", string code = "", int n =0)
             {
                 this.success = success;
                 this.str = str;

@@ -1,4 +1,4 @@
-using dto;
+using DORROLOR.model.dto;
 using DORROLOR.business;
 using DORROLOR.data;
 
