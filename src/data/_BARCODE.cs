@@ -178,7 +178,7 @@ namespace DORROLOR.data
         /// </summary>
         public static BARKOD_MALZEME get(string firma_kod, string barcode, string BOLUM_ID)
         {
-            List<Dictionary<string, object>> crud = dbc_sql.query($@"select *, MB.KDOU AS BIRIM, KTG.ACIKLAMA AS KATEGORI
+            List<Dictionary<string, object>> crud = dbc_sql.query($@"select *, MB.KODU AS BIRIM, KTG.ACIKLAMA AS KATEGORI
                 From {sql_name($"LANRERO_{firma_kod}_BARKOD")} AS B
                 LEFT OUTER JOIN {sql_name($"LANRERO_{firma_kod}_MALZEME")} AS MAL ON MAL.ID = B.ITEM_ID
                 LEFT OUTER JOIN {sql_name($"LANRERO_{firma_kod}_MALZEME_BIRIMI")} AS MB ON MB.ID = B.BIRIM_ID
@@ -272,7 +272,7 @@ namespace DORROLOR.data
 
             string sql = $@"SELECT ADS.ADRESID AS ADRES_ID, MAL.ID AS ITEM_ID,
                                                  MAL_BIR.KODU AS BIRIM, B.BIRIM_ID, ADS.LOT_NO, MAL.KODU,
-                                                 BOL.ACIKLAMASI, AMB.ID AS AMBAR_ID, AMB.ACIKLAMASI AS AMBAR, 'false' AS SERI_LOT,
+                                                 MAL.ACIKLAMASI, BOL.ACIKLAMASI AS ADRES, AMB.ID AS AMBAR_ID, AMB.ACIKLAMASI AS AMBAR, 'false' AS SERI_LOT,
                                                  MAL_BIR.CARPAN1, MAL_BIR.CARPAN2
                                             From {sql_name($"LANRERO_{firma_kod}_BARKOD")} AS B
                                             LEFT OUTER JOIN {sql_name($"LANRERO_{firma_kod}_MALZEME")} AS MAL ON MAL.ID = B.ITEM_ID
@@ -281,7 +281,7 @@ namespace DORROLOR.data
                                             LEFT OUTER JOIN LANRERO_AMBARLAR AS AMB ON AMB.ID = ADS.AMBAR_ID
                                             LEFT OUTER JOIN LANRERO_BOLUMLER AS BOL ON BOL.ID = ADS.ADRESID
                                             WHERE (B.BARKOD = '{sql_text(barcode)}' OR B.BARKOD = '{sql_text(barcode_trim)}') AND ADS.AMBAR_ID = {AMBAR_ID} AND AMB.ID IS NOT NULL 
-                                            GROUP BY B.ID, MAL.ID, ADS.ADRESID, MAL_BIR.KODU, BOL.ACIKLAMASI, 
+                                            GROUP BY B.ID, MAL.ID, ADS.ADRESID, MAL_BIR.KODU, MAL.ACIKLAMASI, BOL.ACIKLAMASI,
                                                 AMB.ID, AMB.ACIKLAMASI, B.BIRIM_ID, ADS.LOT_NO, MAL.KODU,
                                                 MAL_BIR.CARPAN1, MAL_BIR.CARPAN2";
 
@@ -291,7 +291,7 @@ namespace DORROLOR.data
             {
                 sql = $@"SELECT TOP 1 ADS.ADRESID AS ADRES_ID, MAL.ID AS ITEM_ID,
                                                  MAL_BIR.KODU AS BIRIM, B.BIRIM_ID, ADS.LOT_NO, MAL.KODU,
-                                                 BOL.ACIKLAMASI, AMB.ID AS AMBAR_ID, AMB.ACIKLAMASI AS AMBAR, 'false' AS SERI_LOT,
+                                                 MAL.ACIKLAMASI, BOL.ACIKLAMASI AS ADRES, AMB.ID AS AMBAR_ID, AMB.ACIKLAMASI AS AMBAR, 'false' AS SERI_LOT,
                                                  MAL_BIR.CARPAN1, MAL_BIR.CARPAN2
                                             From {sql_name($"LANRERO_{firma_kod}_BARKOD")} AS B
                                             LEFT OUTER JOIN {sql_name($"LANRERO_{firma_kod}_MALZEME")} AS MAL ON MAL.ID = B.ITEM_ID

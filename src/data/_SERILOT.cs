@@ -172,10 +172,10 @@ namespace DORROLOR.data
             string item_sql = string.Format(" AND ITEM_ID = {0}", ITEM_ID);
             if (ITEM_ID == 0) { item_sql = ""; };
             string sql = string.Format(@"SELECT SUM([ANA MİKTAR]) AS MIKTAR, KATEGORİ AS KATEGORI, ACIKLAMASI, KODU, [URUN ANA BİRİM ID] AS BIRIM_ID,
-                                    'true' AS SERI_LOT, [ANA BİRİM] AS BIRIM, ITEM_ID, LOT_NO, AMBAR_ID, 1 AS CARPAN1, 1 AS CARPAN2
+                                    'true' AS SERI_LOT, [ANA BİRİM] AS BIRIM, ITEM_ID, LOT_NO, AMBAR_ID, 1 AS CARPAN1, 1 AS CARPAN2, SKT
                                 FROM LotListesi{0}
                                 WHERE (LOT_NO = '{1}' OR LOT_NO = '{2}') AND AMBAR_ID = {3}{4}
-                                GROUP BY [ANA BİRİM], ITEM_ID, AMBAR_ID, LOT_NO, KATEGORİ, ACIKLAMASI, KODU, [URUN ANA BİRİM ID]", firma_kod, sql_str(LOT_NO), sql_str(LOT_NO_), AMBAR_ID, item_sql);
+                                GROUP BY [ANA BİRİM], ITEM_ID, AMBAR_ID, LOT_NO, KATEGORİ, ACIKLAMASI, KODU, [URUN ANA BİRİM ID], SKT", firma_kod, sql_str(LOT_NO), sql_str(LOT_NO_), AMBAR_ID, item_sql);
             Dictionary<string, object> d = dbc_sql.query(sql).FirstOrDefault();
             if (d == null)
             {
@@ -302,7 +302,7 @@ namespace DORROLOR.data
             check_firma_kod(firma_kod);
             string LOT_NO_ = LOT_NO.TrimStart('0');
 
-            string query = string.Format(@"SELECT DISTINCT TOP 20 SUM(MIKTAR) AS MIKTAR, ADS.LOT_NO, 'true' AS SERI_LOT, MAL.ACIKLAMASI, MAL.KODU, MB.KODU AS BIRIM,
+            string query = string.Format(@"SELECT DISTINCT TOP 20 SUM(CASE G_C WHEN 0 THEN MIKTAR ELSE - 1 * MIKTAR END) AS MIKTAR, ADS.LOT_NO, 'true' AS SERI_LOT, MAL.ACIKLAMASI, MAL.KODU, MB.KODU AS BIRIM,
                             ADS.AMBAR_ID, ADS.ADRESID AS ADRES_ID, ADS.ITEM_ID, ADS.BIRIM_ID, 1 AS CARPAN1, 1 AS CARPAN2, ADS.UZUN_ACIKLAMA AS ADRES
                         FROM LANRERO_{0}_ADRES_SATIRLARI AS ADS
                         LEFT OUTER JOIN LANRERO_{1}_MALZEME AS MAL ON MAL.ID = ADS.ITEM_ID

@@ -29,13 +29,14 @@ namespace DORROLOR.Tests
         public const int user = 5;
         public static readonly string token = business.stringify.token(user);
 
-        public api_client(string config = "", string rows = null, bool seed = true)
+        public api_client(string config = "", string rows = null, bool seed = true, params string[] files)
         {
             if (rows != null || seed)
             {
                 sql_server.Value.reset();
                 sql("schema.sql");
                 if (seed) sql("seed.sql");
+                foreach (var file in files) sql(file);
                 if (rows != null) run(rows);
             }
             File.WriteAllText(Path.Combine(folder, "config.txt"),
