@@ -65,7 +65,7 @@ namespace DORROLOR.Tests
         public static List<Dictionary<string, object>> rows(string query)
         {
             var o = run(query).Last(x => x.names != null);
-            return o.rows.Select(r => o.names.Select((n, i) => (n, r[i])).ToDictionary(x => x.n, x => x.Item2)).ToList();
+            return o.rows.Select(r => o.names.Select((n, i) => (n, v: o.types[i] == 'i' && r[i] is long l ? (int)l : r[i])).ToDictionary(x => x.n, x => x.v)).ToList();
         }
 
         /// <summary>POST /api as a terminal sends it: data is the parameters as a JSON string.</summary>
