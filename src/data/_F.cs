@@ -1552,7 +1552,7 @@ namespace DORROLOR.data
             int lot_inserted = 0;
             foreach (var group in groups)
             {
-                int AMBAR_ID = group.Key.Value;
+                int AMBAR_ID = group.Key ?? _KULLANICI.DEPO_ID;
 
                 string TARIH = DateTime.Now.ToString(dt_format);
                 long SAAT = stringify.dt_to_saat(DateTime.Now);
