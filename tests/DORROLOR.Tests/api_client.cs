@@ -14,8 +14,8 @@ using System.Text;
 namespace DORROLOR.Tests
 {
     /// <summary>
-    /// The program as the tests drive it: its own startup on a TestServer, its config.txt in a
-    /// folder of the test's own, languages loaded as Program.Main loads them, and a database on
+    /// The program as the tests drive it: its own startup on a TestServer, its config.txt, languages and
+    /// wwwroot in a folder of the test's own, languages loaded as Program.Main loads them, and a database on
     /// the SQL Server stand-in made anew from src/db/schema.sql, seed.sql and the test's rows.
     /// </summary>
     public class api_client : IDisposable
@@ -41,9 +41,11 @@ namespace DORROLOR.Tests
             }
             File.WriteAllText(Path.Combine(folder, "config.txt"),
                 $"port~8081\ndb~Server=127.0.0.1,{sql_server.Value.port};Database=lanrero;User Id=sa;Password=x;Encrypt=false\n{config}");
-            Directory.CreateDirectory(Path.Combine(folder, "languages"));
-            foreach (var f in new[] { "en.json", "tr.json" })
-                File.Copy(Path.Combine(AppContext.BaseDirectory, "languages", f), Path.Combine(folder, "languages", f));
+            foreach (var f in new[] { "languages/en.json", "languages/tr.json", "wwwroot/pay_garanti_verification.xml" })
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(folder, f)));
+                File.Copy(Path.Combine(AppContext.BaseDirectory, f), Path.Combine(folder, f));
+            }
             model.entity.directory_current = folder;
             _languages.load();
             server = new TestServer(new WebHostBuilder().UseStartup<startup>().UseContentRoot(folder));
