@@ -397,7 +397,7 @@ namespace DORROLOR.data
                                     AND [SATIR BİRİM ID] = '{4}' AND AMBAR_ID = '{5}'
                                     ORDER BY SKT DESC", firma_kod, sql_str(LOT_NO), sql_str(LOT_NO_), ITEM_ID, BIRIM_ID, AMBAR_ID)).FirstOrDefault();
             if (d == null || d.Count() == 0) { return ""; }
-            if (!d.ContainsKey("MIKTAR") || string.IsNullOrEmpty(d["MIKTAR"].ToString()))
+            if (!d.ContainsKey("SKT") || string.IsNullOrEmpty(d["SKT"].ToString()))
             {
                 d = dbc_sql.query(string.Format(@"SELECT SKT AS SKT FROM LotListesi{0}
                                     WHERE (LOT_NO = '{1}' OR LOT_NO = '{2}') AND ITEM_ID = '{3}' 

@@ -92,11 +92,11 @@ namespace DORROLOR.Tests
         /// <summary>The data of a successful answer, parsed.</summary>
         public static JToken data(JObject res)
         {
-            Assert_success(res);
+            assert_success(res);
             return JToken.Parse((string)res["data"]);
         }
 
-        static void Assert_success(JObject res)
+        static void assert_success(JObject res)
         {
             if (!(bool)res["success"]) throw new Exception("call failed: " + res.ToString(Formatting.None));
         }

@@ -40,6 +40,18 @@ namespace DORROLOR.Tests
         }
 
         [Fact]
+        public void depo_send_keeps_the_expiry_of_a_lot_counted_in_another_unit()
+        {
+            using var api = api_("INSERT INTO LANRERO_001_MALZEME_BIRIMI (ID, ITEM_ID, KODU, ANABIRIM, CARPAN1, CARPAN2) VALUES (1002, 100, 'KUTU', 0, 5, 1);"
+                + "INSERT INTO LANRERO_001_FSATIR (BASLIK_ID, AMBAR_ID, TURU, ITEM_ID, BIRIM_ID, MIKTAR, CARPAN1, CARPAN2, LOT_NO) VALUES (1, 1, 3, 100, 1002, 2, 5, 1, 'L500');"
+                + "INSERT INTO LANRERO_001_SERILOT (TURU, SATIR_ID, ITEM_ID, BIRIM_ID, MIKTAR, LOT_NO, G_C, SKT, AMBAR_ID) VALUES (3, 1, 100, 1002, 2, 'L500', 0, '2099-03-31 00:00:00', 1);");
+            var kutu = new { ITEM_ID = 100, BIRIM_ID = 1002, MIKTAR = 2, YM = 2, CARPAN1 = 5, CARPAN2 = 1, LOT_NO = "L500", SIPARIS_SATIR_ID = 0, BUNDLE_ID = 0 };
+            Assert.True((bool)api.call("depo_send", document(true, lines_t: new[] { kutu }))["success"]);
+            var received = api_client.rows("SELECT SKT FROM LANRERO_001_SERILOT WHERE LOT_NO = 'L500' AND TURU = 52").Single();
+            Assert.Equal(new System.DateTime(2099, 3, 31), received["SKT"]);
+        }
+
+        [Fact]
         public void transfers_get_lists_what_waits_to_be_received()
         {
             using var api = api_(incoming);
