@@ -69,8 +69,6 @@ namespace SqlServer
 
         // ---- packets ----
 
-        int packet_size = 4096;
-
         static byte[] read_message(Stream s, out byte type, out byte status)
         {
             var body = new MemoryStream();
@@ -101,7 +99,7 @@ namespace SqlServer
             return true;
         }
 
-        void send(Stream s, byte type, byte[] data)
+        static void send(Stream s, int packet_size, byte type, byte[] data)
         {
             int max = packet_size - 8, offset = 0;
             byte id = 1;
@@ -128,6 +126,7 @@ namespace SqlServer
             using (client)
             using (var s = client.GetStream())
             {
+                int packet_size = 4096;
                 try
                 {
                     while (true)
@@ -137,15 +136,15 @@ namespace SqlServer
                         var w = new writer();
                         switch (type)
                         {
-                            case 0x12: send(s, 0x04, prelogin()); continue;
-                            case 0x10: login(msg, w); break;
+                            case 0x12: send(s, packet_size, 0x04, prelogin()); continue;
+                            case 0x10: packet_size = login(msg, w); break;
                             case 0x01: batch(msg, w); break;
                             case 0x03: rpc(msg, w); break;
                             case 0x0E: transaction(msg, w); break;
                             case 0x06: w.done(0x20, 0, 0); break;
                             default: w.error(50000, "Unsupported request."); w.done(0x02, 0, 0); break;
                         }
-                        send(s, 0x04, w.bytes());
+                        send(s, packet_size, 0x04, w.bytes());
                     }
                 }
                 catch (IOException) { }
@@ -163,9 +162,10 @@ namespace SqlServer
 
         static readonly byte[] collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
 
-        void login(byte[] msg, writer w)
+        /// <summary>Answers LOGIN7; gives the packet size the client asked for.</summary>
+        static int login(byte[] msg, writer w)
         {
-            packet_size = Math.Clamp((int)BitConverter.ToUInt32(msg, 4), 512, 32767);
+            int packet_size = Math.Clamp((int)BitConverter.ToUInt32(msg, 4), 512, 32767);
             w.envchange(0x07, collation, new byte[0]);
             var ack = new writer();
             ack.u8(0x01);
@@ -179,6 +179,7 @@ namespace SqlServer
             size.b_varchar("4096");
             w.token(0xE3, size.bytes());
             w.done(0, 0, 0);
+            return packet_size;
         }
 
         static int skip_headers(byte[] msg)

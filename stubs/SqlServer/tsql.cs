@@ -253,7 +253,7 @@ namespace SqlServer
                     if (f.exists != null)
                     {
                         var r = new List<outcome>();
-                        run("SELECT EXISTS" + rewrite(f.exists), parameters, r, false);
+                        run("SELECT EXISTS" + rewrite(f.exists), parameters, r);
                         take = Convert.ToInt64(r[0].rows[0][0]) != 0;
                         if (f.not) take = !take;
                     }
@@ -278,7 +278,7 @@ namespace SqlServer
         void run_procedure(string name, string args, Dictionary<string, object> parameters, List<outcome> outcomes)
         {
             var r = new List<outcome>();
-            run("SELECT parameters, body FROM sys_procedures WHERE name = @n", new Dictionary<string, object> { { "@n", name } }, r, false);
+            run("SELECT parameters, body FROM sys_procedures WHERE name = @n", new Dictionary<string, object> { { "@n", name } }, r);
             if (r[0].rows.Count == 0) throw new sql_error(2812, $"Could not find stored procedure '{name}'.");
             var declared = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
             foreach (Match m in Regex.Matches((string)r[0].rows[0][0], @"(@\w+)\s+[\w]+(\s*\([^)]*\))?(\s*=\s*('(?:[^']|'')*'|[-\w.]+))?"))
@@ -348,7 +348,7 @@ namespace SqlServer
 
         // ---- SQLite ----
 
-        void run(string sql, Dictionary<string, object> parameters, List<outcome> outcomes, bool rewritten = true)
+        void run(string sql, Dictionary<string, object> parameters, List<outcome> outcomes)
         {
             using var cmd = db.CreateCommand();
             cmd.CommandText = sql;
