@@ -6,6 +6,15 @@ namespace DORROLOR.data
 {
     public class _ADRESLER
     {
+        /// <summary>
+        /// Joins a shelf (BOLUMLER AS BOL) up to its area (ALANLAR AS ALAN), whose AMBAR_ID is the
+        /// warehouse it belongs to.
+        /// </summary>
+        public const string join_up_to_alan = @"
+                INNER JOIN LANRERO_KATLAR AS KAT ON KAT.ID = BOL.KAT_ID
+                INNER JOIN LANRERO_KAPILAR AS KAPI ON KAPI.ID = KAT.KAPI_ID
+                INNER JOIN LANRERO_CADDELER AS CADDE ON CADDE.ID = KAPI.CADDE_ID
+                INNER JOIN LANRERO_ALANLAR AS ALAN ON ALAN.ID = CADDE.ALAN_ID";
 
         /// <summary>
         /// Throws if no row has this ID. A null query result, or a null value in a column, also

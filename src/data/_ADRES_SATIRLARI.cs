@@ -18,13 +18,9 @@ namespace DORROLOR.data
     {
         public static ADRES scan(string firma_kod, string BARKOD, int AMBAR_ID)
         {
-            var result = dbc_sql.query(@"SELECT BOL.ID, BOL.ID AS BOLUM_ID, BOL.BARKOD, BOL.ACIKLAMASI AS BOLUM, KAT.ACIKLAMASI AS KAT, KAPI.ACIKLAMASI AS KAPI,
+            var result = dbc_sql.query($@"SELECT BOL.ID, BOL.ID AS BOLUM_ID, BOL.BARKOD, BOL.ACIKLAMASI AS BOLUM, KAT.ACIKLAMASI AS KAT, KAPI.ACIKLAMASI AS KAPI,
                     CADDE.ACIKLAMASI AS CADDE, ALAN.ACIKLAMASI AS ALAN, AM.ACIKLAMASI AS AMBAR
-                FROM LANRERO_BOLUMLER AS BOL
-                INNER JOIN LANRERO_KATLAR AS KAT ON KAT.ID = BOL.KAT_ID
-                INNER JOIN LANRERO_KAPILAR AS KAPI ON KAPI.ID = KAT.KAPI_ID
-                INNER JOIN LANRERO_CADDELER AS CADDE ON CADDE.ID = KAPI.CADDE_ID
-                INNER JOIN LANRERO_ALANLAR AS ALAN ON ALAN.ID = CADDE.ALAN_ID
+                FROM LANRERO_BOLUMLER AS BOL {_ADRESLER.join_up_to_alan}
                 INNER JOIN LANRERO_AMBARLAR AS AM ON AM.ID = ALAN.AMBAR_ID
                 WHERE BOL.BARKOD = @BARKOD AND ALAN.AMBAR_ID = @AMBAR_ID",
                 new Dictionary<string, object> { { "@BARKOD", BARKOD }, { "@AMBAR_ID", AMBAR_ID } });
@@ -222,7 +218,7 @@ namespace DORROLOR.data
         private static object db_date(string dt)
         {
             DateTime? _dt = convert._to_datetime_(dt);
-            return String.IsNullOrEmpty(dt) || dt == "NULL" || !_dt.HasValue ? DBNull.Value : _dt.Value.ToString(entity.dt_format);
+            return String.IsNullOrEmpty(dt) || !_dt.HasValue ? DBNull.Value : _dt.Value.ToString(entity.dt_format);
         }
     }
 }

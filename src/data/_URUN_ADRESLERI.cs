@@ -14,11 +14,7 @@ namespace DORROLOR.data
         {
             var result = dbc_sql.query($@"SELECT UA.ID, UA.URUN_ID, UA.BOLUM_ID
                 FROM LANRERO_{firma_kod}_URUN_ADRESLERI AS UA
-                INNER JOIN LANRERO_BOLUMLER AS BOL ON BOL.ID = UA.BOLUM_ID
-                INNER JOIN LANRERO_KATLAR AS KAT ON KAT.ID = BOL.KAT_ID
-                INNER JOIN LANRERO_KAPILAR AS KAPI ON KAPI.ID = KAT.KAPI_ID
-                INNER JOIN LANRERO_CADDELER AS CADDE ON CADDE.ID = KAPI.CADDE_ID
-                INNER JOIN LANRERO_ALANLAR AS ALAN ON ALAN.ID = CADDE.ALAN_ID
+                INNER JOIN LANRERO_BOLUMLER AS BOL ON BOL.ID = UA.BOLUM_ID {_ADRESLER.join_up_to_alan}
                 WHERE UA.URUN_ID = @ITEM_ID AND ALAN.AMBAR_ID = @AMBAR_ID",
                 new Dictionary<string, object> { { "@ITEM_ID", ITEM_ID }, { "@AMBAR_ID", AMBAR_ID } });
             if (result == null)
