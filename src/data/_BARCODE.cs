@@ -228,7 +228,7 @@ namespace DORROLOR.data
             // Rows are grouped per warehouse and barcode row, so MIKTAR is the summed stock of
             // that warehouse. SERI_LOT is always 'false' and LOT_NO always empty here.
             string sql = $@"SELECT B.ITEM_ID, MAL.ACIKLAMASI, MAL_BIR.KODU AS BIRIM, MAL.KODU, B.BIRIM_ID, AMBAR_ID, AMB.ACIKLAMASI AS AMBAR, 
-                                                '' AS LOT_NO, 'false' AS SERI_LOT, SUM(MKT) AS MIKTAR, MAL_BIR.CARPAN1, MAL_BIR.CARPAN2 
+                                                '' AS LOT_NO, 'false' AS SERI_LOT, SUM([BIRIM ADET]) AS MIKTAR, MAL_BIR.CARPAN1, MAL_BIR.CARPAN2 
                                             FROM {sql_name($"LANRERO_VW_{firma_kod}_STOK")} AS STK
                                             LEFT OUTER JOIN {sql_name($"LANRERO_{firma_kod}_BARKOD")} AS B ON STK.ITEM_ID = B.ITEM_ID
                                             LEFT OUTER JOIN {sql_name($"LANRERO_{firma_kod}_MALZEME")} AS MAL ON MAL.ID = B.ITEM_ID

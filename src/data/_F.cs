@@ -371,11 +371,11 @@ namespace DORROLOR.data
                 x => FSATIRs_db.Any(y => x.ITEM_ID == y.ITEM_ID && x.BIRIM_ID == y.BIRIM_ID)
             ).GroupBy(x => new { x.ITEM_ID, x.BIRIM_ID });
 
-            if (g.Count() != FSATIRs_db.Count())
+            if (g.Count() != FSATIRs_db.GroupBy(x => new { x.ITEM_ID, x.BIRIM_ID }).Count())
             {
                 _msg.success = false;
 
-                int fssdb_count = FSATIRs_db.Count();
+                int fssdb_count = FSATIRs_db.GroupBy(x => new { x.ITEM_ID, x.BIRIM_ID }).Count();
                 int fss_count = g.Count();
 
                 _msg.str = _languages.val(lang, "item(s) expected, but item(s) sent!");
@@ -398,8 +398,7 @@ namespace DORROLOR.data
 
             foreach (var row in g)
             {
-                FSATIR FSATIR = FSATIRs_db.First(x => row.Key.ITEM_ID == x.ITEM_ID && row.Key.BIRIM_ID == x.BIRIM_ID);
-                var b = row.Sum(x => x.YM) == FSATIR.MIKTAR;
+                var b = row.Sum(x => x.YM) == FSATIRs_db.Where(x => row.Key.ITEM_ID == x.ITEM_ID && row.Key.BIRIM_ID == x.BIRIM_ID).Sum(x => x.MIKTAR);
                 if (!b)
                 {
                     _msg.success = false;

@@ -182,7 +182,7 @@ namespace DORROLOR.data
                 //Seri lot ambar fişi kaydı yapar.
                 _SERILOT.save(firma_kod, SAYIM_ID, null, barkod.ITEM_ID, barkod.BIRIM_ID, _SAYIM_CLIENT.SAYILAN_M, LOT_NO, sayim_b.DEPO_ID, KULLANICI_ID, true, null, out int _, 0, "", 3, SKT, _SAYIM_CLIENT.OKUNMA_TARIHI);
 
-                _SAYIM_S_new.MIKTAR = _SERILOT.get_sayim(firma_kod, LOT_NO, _SAYIM_CLIENT.ADRES_ID).First().MIKTAR;
+                _SAYIM_S_new.MIKTAR = _SERILOT.get_sayim_(firma_kod, LOT_NO, SAYIM_ID).MIKTAR;
             }
             else
             {

@@ -49,6 +49,18 @@ namespace DORROLOR.Tests
         }
 
         [Fact]
+        public void siparis_get_gives_each_line_of_a_bundle_plan_once_with_its_items_quantity_per_set()
+        {
+            using var api = api_("INSERT INTO LANRERO_001_BUNDLE (ID, KODU, ACIKLAMASI) VALUES (500, 'KP', 'Kahvalti Paketi');"
+                + "INSERT INTO LANRERO_001_BUNDLE_MALZEME (ID, BUNDLE_ID, MALZEME_ID, MIKTAR, MALZEME_BIRIM_ID) VALUES (1, 500, 100, 1, 1001);"
+                + "INSERT INTO LANRERO_001_BUNDLE_MALZEME (ID, BUNDLE_ID, MALZEME_ID, MIKTAR, MALZEME_BIRIM_ID) VALUES (2, 500, 200, 6, 2001);"
+                + "UPDATE LANRERO_001_SIPARIS_S SET BUNDLE_ID = 500 WHERE BASLIK_ID = 70;"
+                + "INSERT INTO LANRERO_001_SEVKIYAT_V2_S (ID, BID, CARI_ID, SIPARIS_S_ID, MIKTAR, BIRIM_ID, URUN_ID) VALUES (82, 80, 7, 72, 3, 1001, 100);");
+            var plan = api_client.data(api.call("siparis_get_", new { type = "plan", BASLIK_ID = 80 }));
+            Assert.Equal(new[] { "100:1", "200:6" }, plan.Select(x => $"{x["ITEM_ID"]}:{x["BUNDLE_CARPAN"]}").OrderBy(x => x).ToArray());
+        }
+
+        [Fact]
         public void irsaliye_set_receives_a_purchase_order_with_lot_and_address()
         {
             using var api = api_();

@@ -110,6 +110,17 @@ namespace DORROLOR.Tests
         }
 
         [Fact]
+        public void scan_code_all_gives_each_warehouses_stock_in_main_units()
+        {
+            using var api = api_("INSERT INTO LANRERO_001_FSATIR (BASLIK_ID, AMBAR_ID, TURU, ITEM_ID, BIRIM_ID, MIKTAR, CARPAN1, CARPAN2) VALUES (1, 2, 3, 200, 2002, 2, 12, 1);"
+                + "INSERT INTO LANRERO_001_FSATIR (BASLIK_ID, AMBAR_ID, TURU, ITEM_ID, BIRIM_ID, MIKTAR, CARPAN1, CARPAN2) VALUES (1, 2, 3, 200, 2001, 6, 1, 1);");
+            var product = api_client.data(api.call("scan_code_all", new { kodu = "8690002000200", scan_all = true }));
+            var by_warehouse = product["depot_items"].ToDictionary(x => (int)x["AMBAR_ID"], x => (double)x["MIKTAR"]);
+            Assert.Equal(24, by_warehouse[1]);
+            Assert.Equal(30, by_warehouse[2]);
+        }
+
+        [Fact]
         public void scan_code_all_counts_what_left_an_address_against_it()
         {
             using var api = api_("INSERT INTO LANRERO_001_ADRES_SATIRLARI (ADRESID, UZUN_ACIKLAMA, AMBAR_ID, ITEM_ID, BIRIM_ID, LOT_NO, MIKTAR, G_C, CARPAN1, CARPAN2, TURU) VALUES (11, 'Alan A/Cadde 1/Kapi 1/Kat 1/Raf 1', 1, 100, 1001, 'L100', 4, 1, 1, 1, 51);"
@@ -147,6 +158,16 @@ namespace DORROLOR.Tests
             Assert.Equal(false, api_client.rows("SELECT * FROM LANRERO_001_SAYIM_RAFLARI").Single()["ACIK_MI"]);
             Assert.False((bool)api.call("sayim_malzeme", count)["success"]);
             Assert.Equal(4.0, api_client.rows("SELECT * FROM LANRERO_001_DEPOSAYIMS").Single()["SAYILAN_M"]);
+        }
+
+        [Fact]
+        public void sayim_malzeme_answers_the_lot_quantity_of_this_count()
+        {
+            using var api = api_("INSERT INTO LANRERO_001_DEPOSAYIMB (ID, TARIH, KULLANICI_ID, ACIKLAMA, DURUM, DEPO_ID) VALUES (3, '2026-12-03 09:00:00', 5, 'Ara sayim', 1, 1);"
+                + "INSERT INTO LANRERO_001_SAYIM_PERSONELLERI (SAYIM_ID, KULLANICI_ID) VALUES (3, 5);");
+            api_client.data(api.call("sayim_malzeme", new { BASLIK_ID = 1, SAYILAN_M = 2, kodu = "8690001000100", LOT_NO = "L100" }));
+            var other = api_client.data(api.call("sayim_malzeme", new { BASLIK_ID = 3, SAYILAN_M = 3, kodu = "8690001000100", LOT_NO = "L100" }));
+            Assert.Equal(3, (double)other["MIKTAR"]);
         }
 
         [Fact]

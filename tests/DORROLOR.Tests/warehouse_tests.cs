@@ -93,6 +93,15 @@ namespace DORROLOR.Tests
         }
 
         [Fact]
+        public void transfers_set_receives_a_transfer_of_two_lots_of_one_item()
+        {
+            using var api = api_(incoming + "INSERT INTO LANRERO_001_FSATIR (BASLIK_ID, AMBAR_ID, TURU, ITEM_ID, BIRIM_ID, MIKTAR, CARPAN1, CARPAN2, LOT_NO) VALUES (20, 2, 51, 100, 1001, 3, 1, 1, 'L301');");
+            var res = api.call("transfers_set", document(id: 20, lines_t: new[] { line(200, 2001, 6), line(100, 1001, 2, "L300"), line(100, 1001, 3, "L301") }));
+            Assert.True((bool)res["success"], res.ToString());
+            Assert.Equal(2, api_client.rows("SELECT LOT_NO FROM LANRERO_001_SERILOT WHERE TURU = 52").Count);
+        }
+
+        [Fact]
         public void transfers_between_addr_set_moves_stock_from_one_address_to_another()
         {
             using var api = api_();
