@@ -96,6 +96,14 @@ namespace DORROLOR.data
             return result.Select(x => new ADRES_MALZEME_MIKTAR(x)).ToList();
         }
 
+        static bool in_depo(int ADRES_ID, int AMBAR_ID)
+        {
+            var result = dbc_sql.query($@"SELECT BOL.ID FROM LANRERO_BOLUMLER AS BOL {_ADRESLER.join_up_to_alan}
+                WHERE BOL.ID = @ADRES_ID AND ALAN.AMBAR_ID = @AMBAR_ID",
+                new Dictionary<string, object> { { "@ADRES_ID", ADRES_ID }, { "@AMBAR_ID", AMBAR_ID } });
+            return result != null && result.Any();
+        }
+
         /// <summary>
         /// Moves stock inside the user's warehouse: each line of FSATIRs leaves its ADRES_ID (an
         /// out row) and enters ADRES_ID2 (an in row).
@@ -110,6 +118,11 @@ namespace DORROLOR.data
             if (FSATIRs == null || FSATIRs.Length == 0)
             {
                 _msg.str = "Items are empty!";
+                return _msg;
+            }
+            if (FSATIRs.Select(x => x.ADRES_ID).Append(ADRES_ID2).Any(x => !x.HasValue || !in_depo(x.Value, _KULLANICI.DEPO_ID)))
+            {
+                _msg.str = "Invalid address";
                 return _msg;
             }
             foreach (var row in FSATIRs)

@@ -90,7 +90,7 @@ email_addr_smtp_portno~{smtp.Configuration.Port}
         public void pay_result_answers_the_state_of_an_unpaid_callback()
         {
             using var api = new api_client(config());
-            Assert.Equal("Banka sistem hatası", api.http.PostAsync("/pay_result", new StringContent("")).Result.Content.ReadAsStringAsync().Result);
+            Assert.Equal("Banka Sistem Hatası", api.http.PostAsync("/pay_result", new StringContent("")).Result.Content.ReadAsStringAsync().Result);
             Assert.Equal("Verification failure", callback(api, "http://127.0.0.1/pay_result?lang=en", new Dictionary<string, string> { { "orderid", "nobody" } }));
 
             var fields = start_payment(account_payment(), out string action);

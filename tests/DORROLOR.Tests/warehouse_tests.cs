@@ -68,7 +68,7 @@ namespace DORROLOR.Tests
         {
             using var api = api_(incoming);
             var res = api.call("transfers_set", document(id: 20, lines_t: new[] { line(200, 2001, 6, address: 12), line(100, 1001, 2, "L300", 11) }));
-            Assert.True((bool)res["success"], res.ToString());
+            Assert.Equal("2 item(s) and 1 lot(s) were successfully transferred.", (string)res["str"]);
             Assert.Equal(true, api_client.rows("SELECT TERMINAL_ALINDI FROM LANRERO_001_FBASLIK WHERE ID = 20").Single()["TERMINAL_ALINDI"]);
             var received = api_client.rows("SELECT ITEM_ID, MIKTAR, AMBAR_ID FROM LANRERO_001_FSATIR WHERE BASLIK_ID = 20 AND TURU = 52 ORDER BY ITEM_ID");
             Assert.Equal(new[] { "100:2@1", "200:6@1" }, received.Select(x => $"{x["ITEM_ID"]}:{x["MIKTAR"]}@{x["AMBAR_ID"]}").ToArray());
@@ -84,9 +84,9 @@ namespace DORROLOR.Tests
         {
             using var api = api_(incoming);
             var short_ = api.call("transfers_set", document(id: 20, lines_t: new[] { line(200, 2001, 5), line(100, 1001, 2, "L300") }));
-            Assert.Equal("item(s) are missing! item(s) do not match!", (string)short_["str"]);
+            Assert.Equal("0 item(s) are missing! 1 item(s) do not match!", (string)short_["str"]);
             var missing = api.call("transfers_set", document(id: 20, lines_t: new[] { line(200, 2001, 6) }));
-            Assert.Equal("item(s) expected, but item(s) sent!", (string)missing["str"]);
+            Assert.Equal("2 item(s) expected, but 1 item(s) sent!", (string)missing["str"]);
             var foreign = api.call("transfers_set", document(id: 20, lines_t: new[] { line(200, 2001, 6), line(100, 1001, 2, "L300"), line(200, 2002, 1) }));
             Assert.Equal("You scanned items that do not exist on the source transfer!", (string)foreign["str"]);
             Assert.Equal(false, api_client.rows("SELECT TERMINAL_ALINDI FROM LANRERO_001_FBASLIK WHERE ID = 20").Single()["TERMINAL_ALINDI"]);
@@ -99,6 +99,15 @@ namespace DORROLOR.Tests
             var res = api.call("transfers_set", document(id: 20, lines_t: new[] { line(200, 2001, 6), line(100, 1001, 2, "L300"), line(100, 1001, 3, "L301") }));
             Assert.True((bool)res["success"], res.ToString());
             Assert.Equal(2, api_client.rows("SELECT LOT_NO FROM LANRERO_001_SERILOT WHERE TURU = 52").Count);
+        }
+
+        [Fact]
+        public void transfers_between_addr_set_refuses_a_shelf_outside_the_users_warehouse_and_writes_nothing()
+        {
+            using var api = api_();
+            var unknown = api.call("transfers_between_addr_set", new { ADRES_ID2 = 999, FSATIRs = JsonConvert.SerializeObject(new[] { line(200, 2001, 5, address: 12) }) });
+            Assert.Equal("Invalid address", (string)unknown["str"]);
+            Assert.Empty(api_client.rows("SELECT ID FROM LANRERO_001_ADRES_SATIRLARI WHERE TURU IN (51, 52)"));
         }
 
         [Fact]
