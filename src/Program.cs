@@ -17,7 +17,7 @@ namespace DORROLOR
         /// <summary>
         /// Entry point: resolve the working directory and language data before reading config,
         /// since the config value and content root depend on it. Any exception is printed and the
-        /// process still exits with 0.
+        /// process exits with 1.
         /// </summary>
         static int Main(string[] args)
         {
@@ -52,9 +52,7 @@ namespace DORROLOR
                 }
                 else host.RunAsCustomService();
             }
-            catch (Exception e) { Console.WriteLine(e); };
-            // Always 0, even after a startup failure, so callers cannot tell failure from success
-            // by exit code.
+            catch (Exception e) { Console.WriteLine(e); return 1; };
             return 0;
         }
         /// <summary>

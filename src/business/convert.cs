@@ -213,8 +213,8 @@ namespace DORROLOR.business
         }
 
         /// <summary>
-        /// Commas, dots and spaces are all rewritten to one separator before parsing with the
-        /// invariant culture. If that parse throws, the raw string is tried once more, and 0 is
+        /// Commas and dots are rewritten to one separator, and spaces dropped, before parsing with
+        /// the invariant culture. If that parse throws, the raw string is tried once more, and 0 is
         /// returned if both attempts fail.
         /// </summary>
         public static double _to_double(this string str)
@@ -222,11 +222,11 @@ namespace DORROLOR.business
             double i = 0;
             try
             {
-                // Every such character is replaced, so grouped input like "1 234,5" ends up with
-                // more than one separator and falls to the fallback parse.
+                // Spaces group thousands and are dropped; every comma and dot is replaced, so input
+                // like "1.234,5" ends up with more than one separator and falls to the fallback parse.
                 var _str = str.Replace(",", stringify.decimal_separator);
                 _str = _str.Replace(".", stringify.decimal_separator);
-                _str = _str.Replace(" ", stringify.decimal_separator);
+                _str = _str.Replace(" ", "");
                 i = Convert.ToDouble(_str, CultureInfo.InvariantCulture);
             }
             catch (Exception e)
@@ -253,7 +253,7 @@ namespace DORROLOR.business
                 var str = obj.ToString();
                 var _str = str.Replace(",", stringify.decimal_separator);
                 _str = _str.Replace(".", stringify.decimal_separator);
-                _str = _str.Replace(" ", stringify.decimal_separator);
+                _str = _str.Replace(" ", "");
                 i = Convert.ToDouble(_str, CultureInfo.InvariantCulture);
             }
             catch (Exception e)

@@ -4,6 +4,7 @@ using System.Text;
 using System.Xml.Linq;
 using System.Linq;
 using System.Security.Cryptography;
+using System.Net;
 
 namespace DORROLOR.business
 {
@@ -33,7 +34,7 @@ namespace DORROLOR.business
             string reset_code = "";
             for (var i = 0; i < 6; i++)
             {
-                reset_code += RandomNumberGenerator.GetInt32(65, 91);
+                reset_code += (char)RandomNumberGenerator.GetInt32(65, 91);
             }
 
             return reset_code;
@@ -74,9 +75,13 @@ namespace DORROLOR.business
             return Convert.ToBase64String(Encoding.UTF8.GetBytes(val));
         }
 
+        // A random key of this process signs the tokens, so a user's token cannot be worked out
+        // from the user's id; after a restart the terminals log in again.
+        private static readonly byte[] token_key = RandomNumberGenerator.GetBytes(32);
+
         public static string token(int KULLANICI_ID)
         {
-            return _hash.sha256(KULLANICI_ID.ToString(), "EL TERMINAL");
+            return get_hexa_decimal(HMACSHA256.HashData(token_key, Encoding.UTF8.GetBytes(KULLANICI_ID.ToString())));
         }
 
         public static long dt_to_saat(DateTime _dt)
@@ -160,16 +165,16 @@ namespace DORROLOR.business
                 if (string.IsNullOrEmpty(kv))
                     continue;
 
-                var a = kv.Split("=");
+                var a = kv.Split("=", 2);
 
                 if (parameters.ContainsKey(a[0]))
                 {
                     Console.WriteLine(a[0]);
-                    Console.WriteLine(a[1]);
+                    Console.WriteLine(a.Length > 1 ? a[1] : "");
                 }
                 else
                 {
-                    parameters.Add(a[0], a[1]);
+                    parameters.Add(a[0], a.Length > 1 ? WebUtility.UrlDecode(a[1]) : "");
                 }
             }
 

@@ -256,16 +256,16 @@ namespace DORROLOR.ctrl
                 GROUP BY KUL.UNVAN", firma_kod, firma_kod, firma_kod, convert._to_string(dt_start), convert._to_string(dt_end)));
 
             if (res_count.Count() > 0 && res_count.First().Count() > 0)
-                n = convert._to_int((res_count.First().First().Value));
+                n = res_count.Count();
             else
                 n = 0;
 
             List<Dictionary<string, object>> res = dbc_sql.query(string.Format(@"
-                SELECT KUL.UNVAN AS personnel, SUM(SS.MIKTAR * SS.CARPAN1 * SS.CARPAN2) AS order_amount, SUM(COALESCE(FS.MIKTAR, 0)) AS takeover_amount
+                SELECT KUL.UNVAN AS personnel, SUM(SS.MIKTAR) AS order_amount, SUM(COALESCE(FS.MIKTAR, 0)) AS takeover_amount
                 From LANRERO_KULLANICILAR AS KUL
                 LEFT OUTER JOIN LANRERO_{0}_SIPARIS_B AS SB ON SB.EKLEYEN_ID = KUL.ID
-                LEFT OUTER JOIN LANRERO_{1}_SIPARIS_S AS SS ON SS.BASLIK_ID = SB.ID
-                LEFT OUTER JOIN LANRERO_{2}_FSATIR AS FS ON FS.SIPARIS_BASLIK_ID = SB.ID
+                LEFT OUTER JOIN (SELECT BASLIK_ID, SUM(MIKTAR * CARPAN1 * CARPAN2) AS MIKTAR FROM LANRERO_{1}_SIPARIS_S GROUP BY BASLIK_ID) AS SS ON SS.BASLIK_ID = SB.ID
+                LEFT OUTER JOIN (SELECT SIPARIS_BASLIK_ID, SUM(MIKTAR) AS MIKTAR FROM LANRERO_{2}_FSATIR GROUP BY SIPARIS_BASLIK_ID) AS FS ON FS.SIPARIS_BASLIK_ID = SB.ID
                 WHERE KUL.TURU IN (1, 2) AND ADMIN_ = 0 AND KUL.CARI_ID = 0 AND SB.TUR = 1
                     AND CONVERT(DATE, SB.TARIH) BETWEEN CONVERT(DATE, '{3}') AND CONVERT(DATE, '{4}')
                 GROUP BY KUL.UNVAN
@@ -289,7 +289,7 @@ namespace DORROLOR.ctrl
                                                                     , convert._to_string(dt_end)));
 
             if (res_0.Count() > 0 && res_0.First().Count() > 0)
-                n = convert._to_int((res_0.First().First().Value));
+                n = res_0.Count();
             else
                 n = 0;
 
@@ -321,7 +321,7 @@ namespace DORROLOR.ctrl
                                                                     , convert._to_string(dt_end)));
 
             if (res_0.Count() > 0 && res_0.First().Count() > 0)
-                n = convert._to_int((res_0.First().First().Value));
+                n = res_0.Count();
             else
                 n = 0;
 

@@ -12,6 +12,7 @@ using DORROLOR.business;
 using System.Net.Http;
 using DORROLOR.data;
 using Microsoft.AspNetCore.Cors;
+using System.Security;
 
 namespace DORROLOR.ctrl
 {
@@ -145,7 +146,7 @@ namespace DORROLOR.ctrl
             try
             {
                 
-                HttpClient httpClient = new HttpClient();
+                using HttpClient httpClient = new HttpClient();
                 httpClient.DefaultRequestHeaders.Accept.Clear();   
                 httpClient.DefaultRequestHeaders.Add("User-Agent", ".NET");
                 if (headers != null) { 
@@ -275,14 +276,14 @@ namespace DORROLOR.ctrl
             body = body.Replace("{txntype}", _3D.txntype);
 
             body = body.Replace("{amount}", amount.ToString());
-            body = body.Replace("{txncurrencycode}", pay_3d_result.response.txncurrencycode);
-            body = body.Replace("{cavv}", Uri.UnescapeDataString(pay_3d_result.response.cavv));
-            body = body.Replace("{eci}", Uri.UnescapeDataString(pay_3d_result.response.eci));
-            body = body.Replace("{xid}", Uri.UnescapeDataString(pay_3d_result.response.xid));
-            body = body.Replace("{md}", Uri.UnescapeDataString(pay_3d_result.response.md));
-            body = body.Replace("{customeripaddress}", Uri.UnescapeDataString(pay_3d_result.response.customeripaddress));
-            body = body.Replace("{customeremailaddress}", Uri.UnescapeDataString(pay_3d_result.response.customeremailaddress));
-            body = body.Replace("{orderid}", Uri.UnescapeDataString(pay_3d_result.response.orderid));
+            body = body.Replace("{txncurrencycode}", SecurityElement.Escape(pay_3d_result.response.txncurrencycode));
+            body = body.Replace("{cavv}", SecurityElement.Escape(pay_3d_result.response.cavv));
+            body = body.Replace("{eci}", SecurityElement.Escape(pay_3d_result.response.eci));
+            body = body.Replace("{xid}", SecurityElement.Escape(pay_3d_result.response.xid));
+            body = body.Replace("{md}", SecurityElement.Escape(pay_3d_result.response.md));
+            body = body.Replace("{customeripaddress}", SecurityElement.Escape(pay_3d_result.response.customeripaddress));
+            body = body.Replace("{customeremailaddress}", SecurityElement.Escape(pay_3d_result.response.customeremailaddress));
+            body = body.Replace("{orderid}", SecurityElement.Escape(pay_3d_result.response.orderid));
 
             string hashdata = pay_3d_result.response.hash_calc(amount.ToString());
             body = body.Replace("{hashdata}", hashdata);
@@ -294,7 +295,7 @@ namespace DORROLOR.ctrl
 
             try
             {
-                HttpClient httpClient = new HttpClient();
+                using HttpClient httpClient = new HttpClient();
                 httpClient.DefaultRequestHeaders.Accept.Clear();
                 httpClient.DefaultRequestHeaders.Add("User-Agent", ".NET");
                 if (headers != null)

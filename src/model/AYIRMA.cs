@@ -102,7 +102,7 @@ namespace DORROLOR.model
         }
 
         /// <summary>
-        /// Here package_no is taken from KUTU_NO, and box_no stays null.
+        /// Here box_no is taken from KUTU_NO, and package_no stays null.
         /// </summary>
         public separation(Dictionary<string, object> d)
         {
@@ -111,7 +111,7 @@ namespace DORROLOR.model
             this.code = d["KODU"].ToString();
             this.desc = d["ACIKLAMASI"].ToString();
             this.exp_date = convert._to_datetime(d["SKT"]);
-            this.package_no = d["KUTU_NO"].ToString();
+            this.box_no = d["KUTU_NO"].ToString();
             this.guid = Guid.NewGuid().ToString();
         }
     }

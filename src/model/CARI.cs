@@ -10,12 +10,12 @@ namespace DORROLOR.model
         public int KATEGORI_ID { get; set; }
         public string KODU { get; set; }
         public string ACIKLAMASI { get; set; }
-        public int VERGINO { get; set; }
+        public string VERGINO { get; set; }
         public int VERGIDAIRESI { get; set; }
         public CARI() { }
         /// <summary>
-        /// Every key is required. The tax number and tax office are parsed as integers here, while
-        /// the customer class keeps them as strings.
+        /// Every key is required. The tax office is parsed as an integer here, while the tax number
+        /// stays text, as the customer class keeps it.
         /// </summary>
         public CARI(Dictionary<string, string> d)
         {
@@ -27,7 +27,7 @@ namespace DORROLOR.model
             KATEGORI_ID = business.convert._to_int(d["KATEGORI_ID"]);
             KODU = d["KODU"];
             ACIKLAMASI = d["ACIKLAMASI"];
-            VERGINO = business.convert._to_int(d["VERGINO"]);
+            VERGINO = d["VERGINO"];
             VERGIDAIRESI = business.convert._to_int(d["VERGIDAIRESI"]);
         }
     }

@@ -17,8 +17,8 @@ namespace DORROLOR.model
         public string IBAN { get; set; }
         public CARI_ODEME() { }
         /// <summary>
-        /// Every key read here must exist. A null IP, bank name, account number or IBAN fails at
-        /// ToString().
+        /// Every key read here must exist. A null IP, bank name, bank code, account number or IBAN
+        /// fails at ToString().
         /// </summary>
         public CARI_ODEME(Dictionary<string, object> d)
         {
@@ -29,7 +29,7 @@ namespace DORROLOR.model
             TUTAR = business.convert._to_double(d["TUTAR"]);
             IP = d["IP"].ToString();
             BANKA_ADI = d["BANKA_ADI"].ToString();
-            // BANKA_KODU is not filled from the row and stays null after mapping.
+            BANKA_KODU = d["BANKA_KODU"].ToString();
             HESAP_NO = d["HESAP_NO"].ToString();
             IBAN = d["IBAN"].ToString();
         }

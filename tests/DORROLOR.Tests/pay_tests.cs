@@ -54,7 +54,7 @@ email_addr_smtp_portno~{smtp.Configuration.Port}
         {
             string order_id = Guid.NewGuid().ToString("N");
             entity.pay_3d_results[order_id] = pending;
-            var page = pay_garanti.pay_3d("4000000000000002", "12", "30", "123", (int)Math.Round(pending.amount * 100), order_id, "musteri@test.example", "127.0.0.1", "en");
+            var page = pay_garanti.pay_3d("4000000000000002", "12", "30", "123", (int)Math.Round(pending.amount * 100), order_id, "ali&veli@test.example", "127.0.0.1", "en");
             Assert.True(page.success);
             action = WebUtility.HtmlDecode(Regex.Match(page.data, "action=\"([^\"]*)\"").Groups[1].Value);
             return Regex.Matches(page.data, "name=\"([^\"]*)\" value=\"([^\"]*)\"")
@@ -81,6 +81,7 @@ email_addr_smtp_portno~{smtp.Configuration.Port}
             Assert.Contains("3-D Secure", page);
             Assert.Contains("action=\"http://127.0.0.1:8081/pay_result?success=0&amp;lang=en\"", page);
             Assert.Matches("name=\"orderid\" value=\"[0-9a-f]{32}\"", page);
+            Assert.DoesNotContain("TestPass1", page);
 
             using var unconfigured = new api_client(seed: false);
             Assert.Equal("", unconfigured.http.GetAsync("/pay_test").Result.Content.ReadAsStringAsync().Result);
@@ -114,6 +115,7 @@ email_addr_smtp_portno~{smtp.Configuration.Port}
             Assert.Equal(1, payment["ODEME_TIPI"]);
             Assert.Contains($"<OrderID>{fields["orderid"]}</OrderID>", bank.last_provision);
             Assert.Contains("<Amount>15050</Amount>", bank.last_provision);
+            Assert.Contains("<EmailAddress>ali&amp;veli@test.example</EmailAddress>", bank.last_provision);
             Assert.Equal(new[] { "muhasebe@test.example", "satis@test.example" }, smtp.ReceivedEmail.Select(x => x.ToAddresses[0].Address).OrderBy(x => x).ToArray());
             var mail = MimeKit.MimeMessage.Load(new System.IO.MemoryStream(System.Text.Encoding.UTF8.GetBytes(smtp.ReceivedEmail[0].Data)));
             Assert.StartsWith("Market Zinciri", mail.Subject);

@@ -97,9 +97,11 @@ namespace DORROLOR.model.pay_garanti
 
         public Dictionary<string, string> to_dictionary() {
             // The cast works because every public property is a string, and adding a property of
-            // another type would throw here.
+            // another type would throw here. The provision password stays out of the form: the hash
+            // carries it.
             var res = this.GetType()
             .GetProperties()
+            .Where(prop => prop.Name != nameof(terminalprovisionpassword))
             .ToDictionary(prop => prop.Name, prop => (string)prop.GetValue(this, null));
             return res;
         }

@@ -8,7 +8,8 @@ namespace DORROLOR.model.pay_garanti
     {
         public model_3d_response() { }
         /// <summary>
-        /// Keys read before the try block are required and throw KeyNotFoundException if missing.
+        /// Keys read before the try block are required and throw KeyNotFoundException if missing,
+        /// but for the provision password, which the bank's form need not carry.
         /// </summary>
         public model_3d_response(Dictionary<string, string> dic) {
             terminalid = dic["terminalid"];
@@ -24,7 +25,7 @@ namespace DORROLOR.model.pay_garanti
             txninstallmentcount = dic["txninstallmentcount"];
             customeremailaddress = dic["customeremailaddress"];
             successurl = dic["successurl"];
-            terminalprovisionpassword = dic["terminalprovisionpassword"];
+            terminalprovisionpassword = dic.GetValueOrDefault("terminalprovisionpassword");
             terminaluserid = dic["terminaluserid"];
             terminalmerchantid = dic["terminalmerchantid"];
             terminalprovuserid = dic["terminalprovuserid"];
@@ -38,30 +39,30 @@ namespace DORROLOR.model.pay_garanti
             txntype = dic["txntype"];
             apiversion = dic["apiversion"];
             lang = dic["lang"];
-            // Any missing key stops the block there, so this field and every later one stays null.
+            // Each of these keys may be missing; a missing one leaves only its own field null.
             try
             {
-                eci = dic["eci"];
-                cavv = dic["cavv"];
-                xid = dic["xid"];
-                md = dic["md"];
-                hash = dic["hash"];
-                authcode = dic["authcode"];
-                version = dic["version"];
-                paressyntaxok = dic["paressyntaxok"];
-                paresverified = dic["paresverified"];
-                txnstatus = dic["txnstatus"];
-                ireqcode = dic["ireqcode"];
-                ireqdetail = dic["ireqdetail"];
-                vendorcode = dic["vendorcode"];
-                cavvalgorithm = dic["cavvalgorithm"];
-                hostmsg = dic["hostmsg"];
-                transid = dic["transid"];
-                hostrefnum = dic["hostrefnum"];
-                rnd = dic["rnd"];
-                hashparams = dic["hashparams"];
-                hashparamsval = dic["hashparamsval"];
-                MaskedPan = dic["MaskedPan"];
+                eci = dic.GetValueOrDefault("eci");
+                cavv = dic.GetValueOrDefault("cavv");
+                xid = dic.GetValueOrDefault("xid");
+                md = dic.GetValueOrDefault("md");
+                hash = dic.GetValueOrDefault("hash");
+                authcode = dic.GetValueOrDefault("authcode");
+                version = dic.GetValueOrDefault("version");
+                paressyntaxok = dic.GetValueOrDefault("paressyntaxok");
+                paresverified = dic.GetValueOrDefault("paresverified");
+                txnstatus = dic.GetValueOrDefault("txnstatus");
+                ireqcode = dic.GetValueOrDefault("ireqcode");
+                ireqdetail = dic.GetValueOrDefault("ireqdetail");
+                vendorcode = dic.GetValueOrDefault("vendorcode");
+                cavvalgorithm = dic.GetValueOrDefault("cavvalgorithm");
+                hostmsg = dic.GetValueOrDefault("hostmsg");
+                transid = dic.GetValueOrDefault("transid");
+                hostrefnum = dic.GetValueOrDefault("hostrefnum");
+                rnd = dic.GetValueOrDefault("rnd");
+                hashparams = dic.GetValueOrDefault("hashparams");
+                hashparamsval = dic.GetValueOrDefault("hashparamsval");
+                MaskedPan = dic.GetValueOrDefault("MaskedPan");
             }
             catch (Exception)
             {
