@@ -134,11 +134,15 @@ namespace DORROLOR.data
 
         /// <summary>
         /// Looks up the customer's code first because the invoice view is keyed by CODE, not by
-        /// CARI_ID; returns 0 when the view has no row.
+        /// CARI_ID; returns 0 when the customer or the view has no row.
         /// </summary>
         public static double get_last_payment(string firma_kod, int CARI_ID)
         {
             customer_self cari = _CARILER.get_(firma_kod, CARI_ID);
+            if (cari == null)
+            {
+                return 0;
+            }
 
             List<Dictionary<string, object>> q = dbc_sql.query(@"SELECT [NETTOTAL] FROM vw_SonFaturaTutar002 WHERE CODE = '" + (cari.code ?? "").Replace("'", "''") + @"'");
             if (q == null || !q.Any())

@@ -98,7 +98,7 @@ namespace DORROLOR.data
                 SELECT MAL.ID AS id, MAL.KODU AS code, MAL.ACIKLAMASI AS name, SUM(COALESCE([BIRIM ADET], 0)) AS amount_total,
                     MAL.SERI_LOT AS has_party, MB.KODU AS unit_main
                 From LANRERO_{0}_MALZEME AS MAL
-                LEFT OUTER JOIN LANRERO_{1}_SERILOT AS SL ON SL.ITEM_ID = MAL.ID
+                LEFT OUTER JOIN (SELECT DISTINCT ITEM_ID FROM LANRERO_{1}_SERILOT) AS SL ON SL.ITEM_ID = MAL.ID
                 LEFT OUTER JOIN LANRERO_VW_{2}_STOK AS STK ON STK.ITEM_ID = MAL.ID
                 LEFT OUTER JOIN LANRERO_{3}_MALZEME_BIRIMI AS MB ON MB.ID = MAL.ANABIRIM_ID
                 WHERE MAL.ID = {4}
@@ -106,7 +106,7 @@ namespace DORROLOR.data
 
             List<Dictionary<string, object>> resultSet = dbc_sql.query(q);
 
-            return resultSet.First();
+            return resultSet.FirstOrDefault();
         }
 
         public static List<product_dto_depot> get_per_depo(string firma_kod, int FIRMA_ID, int ID)
@@ -290,7 +290,8 @@ namespace DORROLOR.data
                 SELECT MAL.ID AS id, MAL.ACIKLAMASI AS name, MAL.KDV AS tax, MB.KODU AS unit, SF.FIYAT AS price, MR.RESIM AS image
                 FROM LANRERO_{0}_MALZEME AS MAL
                 LEFT OUTER JOIN LANRERO_{1}_MALZEME_BIRIMI AS MB ON MB.ID = MAL.ANABIRIM_ID
-                LEFT OUTER JOIN LANRERO_{2}_SATISFIYATLARI AS SF ON SF.ITEM_ID = MAL.ID
+                LEFT OUTER JOIN LANRERO_{2}_SATISFIYATLARI AS SF ON SF.ID = (SELECT TOP 1 ID FROM LANRERO_{2}_SATISFIYATLARI
+                    WHERE ITEM_ID = MAL.ID AND BIRIM_ID = MAL.ANABIRIM_ID AND CARI_KNT = 0 AND MIKTAR_KNT = 0 AND TURU IN (0, 1) ORDER BY ID DESC)
                 LEFT OUTER JOIN LANRERO_{3}_MALZEME_RESIMLER AS MR ON MR.MALZEME_ID = MAL.ID
                 WHERE MAL.ID = {4}", firma_kod, firma_kod, firma_kod, firma_kod, ID);
 
@@ -322,7 +323,9 @@ namespace DORROLOR.data
                 LEFT OUTER JOIN LANRERO_{3}_MALZEME_BIRIMI AS MB ON MB.ID = MAL.ANABIRIM_ID
                 LEFT OUTER JOIN LANRERO_{4}_MALZEME_RESIMLER AS MR ON MR.MALZEME_ID = MAL.ID
                 WHERE MAL.KATEGORI_ID = {5} AND MAL.ACIKLAMASI LIKE '%{6}%' AND MAL.DURUMU = 0 AND dbo.func_Satis_Fiyat_{7}(MAL.ID, {8}) <> 0
-                ORDER BY MAL.OZELKODU24", firma_kod, customer_id, firma_kod, firma_kod, firma_kod, KATEGORI_ID, s, firma_kod, customer_id);
+                ORDER BY MAL.OZELKODU24
+                OFFSET     {9} ROWS
+                FETCH NEXT {10} ROWS ONLY", firma_kod, customer_id, firma_kod, firma_kod, firma_kod, KATEGORI_ID, s, firma_kod, customer_id, skip, take);
 
             List<Dictionary<string, object>> resultSet = dbc_sql.query(q);
 

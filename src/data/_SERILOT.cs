@@ -324,7 +324,7 @@ namespace DORROLOR.data
             check_firma_kod(firma_kod);
             string LOT_NO_ = LOT_NO.TrimStart('0');
 
-            string query = string.Format(@"SELECT DISTINCT TOP 20 SUM(MIKTAR) AS MIKTAR, ADS.LOT_NO, 'true' AS SERI_LOT, MAL.ACIKLAMASI, MAL.KODU, MB.KODU AS BIRIM,
+            string query = string.Format(@"SELECT DISTINCT TOP 20 SUM(CASE G_C WHEN 0 THEN MIKTAR ELSE - 1 * MIKTAR END) AS MIKTAR, ADS.LOT_NO, 'true' AS SERI_LOT, MAL.ACIKLAMASI, MAL.KODU, MB.KODU AS BIRIM,
                             ADS.AMBAR_ID, ADS.ADRESID AS ADRES_ID, ADS.ITEM_ID, ADS.BIRIM_ID, 1 AS CARPAN1, 1 AS CARPAN2, ADS.UZUN_ACIKLAMA AS ADRES
                         FROM LANRERO_{0}_ADRES_SATIRLARI AS ADS
                         LEFT OUTER JOIN LANRERO_{1}_MALZEME AS MAL ON MAL.ID = ADS.ITEM_ID
@@ -472,12 +472,12 @@ namespace DORROLOR.data
             if (serilot_sayim == null)
             {
                 inserted = true;
-                if (string.IsNullOrEmpty(SKT)) { SKT = "NULL"; }
+                var SKT_ = new Dictionary<string, object> { { "@SKT", string.IsNullOrEmpty(SKT) ? DBNull.Value : SKT } };
                 string gid = System.Guid.NewGuid().ToString();
                 dbc_sql.query(string.Format(@"INSERT INTO LANRERO_{0}_SERILOT_SAYIMI 
                                 (SAYIM_SATIR_ID, MIKTAR, SKT, LOT_NO, GUI)
                                 VALUES
-                                ({1}, {2}, '{3}', '{4}', '{5}')", firma_kod, SAYIM_SATIR_ID, convert._to_string(MIKTAR), sql_str(SKT), sql_str(LOT_NO), gid));
+                                ({1}, {2}, @SKT, '{4}', '{5}')", firma_kod, SAYIM_SATIR_ID, convert._to_string(MIKTAR), sql_str(SKT), sql_str(LOT_NO), gid), SKT_);
                 serilot_sayim = get_sayim_(firma_kod, LOT_NO, SAYIM_SATIR_ID);
             }
             return serilot_sayim;
@@ -526,7 +526,7 @@ namespace DORROLOR.data
                         }
                         else
                         {
-                            SKT = "'" + dt.ToString(entity.dt_format) + "'";
+                            SKT = dt.ToString(entity.dt_format);
                         }
                     }
                 }
@@ -541,7 +541,7 @@ namespace DORROLOR.data
                         }
                         else
                         {
-                            SKT = "'" + dt.ToString(entity.dt_format) + "'";
+                            SKT = dt.ToString(entity.dt_format);
                         }
                     }
                     catch (Exception)
@@ -551,6 +551,8 @@ namespace DORROLOR.data
                 }
             }
 
+            // The expiry date goes to the database as a parameter, whether or not it was checked above.
+            var SKT_ = new Dictionary<string, object> { { "@SKT", SKT == "NULL" ? DBNull.Value : SKT } };
 
             if (SAYIM_SATIR_ID == null)
             {
@@ -564,9 +566,9 @@ namespace DORROLOR.data
                                                 INSERT INTO LANRERO_{16}_SERILOT 
                                                 (TURU, SATIR_ID, ITEM_ID, BIRIM_ID, MIKTAR, LOT_NO, G_C, SKT, AMBAR_ID, PERSONEL_ID, FIS_KILIT, CARI_ID, ACIKLAMA)
                                                 VALUES
-                                                ({17}, '{18}', '{19}', '{20}', '{21}', '{22}', '{23}', {24}, '{25}', '{26}', 0, '{27}', '{28}');
+                                                ({17}, '{18}', '{19}', '{20}', '{21}', '{22}', '{23}', @SKT, '{25}', '{26}', 0, '{27}', '{28}');
                                                 SELECT SCOPE_IDENTITY();
-                                            END", firma_kod, sql_str(LOT_NO), ITEM_ID, BIRIM_ID, FSATIR_ID, firma_kod, MIKTAR_, sql_str(LOT_NO), ITEM_ID, BIRIM_ID, FSATIR_ID, firma_kod, sql_str(LOT_NO), ITEM_ID, BIRIM_ID, FSATIR_ID, firma_kod, TURU, FSATIR_ID, ITEM_ID, BIRIM_ID, MIKTAR_, sql_str(LOT_NO), sql_str(G_C), SKT, AMBAR_ID, PERSONEL_ID, CARI_, sql_str(ACIKLAMA)));
+                                            END", firma_kod, sql_str(LOT_NO), ITEM_ID, BIRIM_ID, FSATIR_ID, firma_kod, MIKTAR_, sql_str(LOT_NO), ITEM_ID, BIRIM_ID, FSATIR_ID, firma_kod, sql_str(LOT_NO), ITEM_ID, BIRIM_ID, FSATIR_ID, firma_kod, TURU, FSATIR_ID, ITEM_ID, BIRIM_ID, MIKTAR_, sql_str(LOT_NO), sql_str(G_C), SKT, AMBAR_ID, PERSONEL_ID, CARI_, sql_str(ACIKLAMA)), SKT_);
                 if (result.Any() && result.First().Values.First() != null)
                 {
                     ID = convert._to_int(result.First().Values.First());
@@ -582,9 +584,9 @@ namespace DORROLOR.data
                                                 INSERT INTO LANRERO_{7}_SERILOT_SAYIMI
                                                 (SAYIM_SATIR_ID, MIKTAR, LOT_NO, SKT, OKUNMA_TARIHI)
                                                 VALUES
-                                                ('{8}', '{9}', '{10}', {11}, '{12}');
+                                                ('{8}', '{9}', '{10}', @SKT, '{12}');
                                                 --
-                                            END", firma_kod, sql_str(LOT_NO), SAYIM_SATIR_ID, firma_kod, MIKTAR_, sql_str(LOT_NO), SAYIM_SATIR_ID, firma_kod, SAYIM_SATIR_ID, MIKTAR_, sql_str(LOT_NO), SKT, sql_str(OKUNMA_TARIHI)));
+                                            END", firma_kod, sql_str(LOT_NO), SAYIM_SATIR_ID, firma_kod, MIKTAR_, sql_str(LOT_NO), SAYIM_SATIR_ID, firma_kod, SAYIM_SATIR_ID, MIKTAR_, sql_str(LOT_NO), SKT, sql_str(OKUNMA_TARIHI)), SKT_);
             }
             return true;
 
@@ -674,7 +676,6 @@ namespace DORROLOR.data
             Random random_generator = new Random();
             bool lot_number_is_srial = _io._config_value("is_yukselen") == "true";
             string LOT_NO;
-            DateTime dt = DateTime.Now;
             for (int i = 0; i < 10000; i++)
             {
                 if (lot_number_is_srial)
@@ -683,7 +684,7 @@ namespace DORROLOR.data
                 }
                 else
                 {
-                    LOT_NO = dt.ToString("yyyyMMddssfffffff00");
+                    LOT_NO = DateTime.Now.ToString("yyyyMMddssfffffff00");
                 }
                 if (dbc_sql.query("SELECT * from LANRERO_" + firma_kod + "_SERILOT WHERE LOT_NO = '" + LOT_NO + "'").Any())
                 {

@@ -95,7 +95,7 @@ namespace DORROLOR.data
                     BUNDLE.ID AS BUNDLE_ID, BUNDLE.ACIKLAMASI AS BUNDLE,
                     BM.MIKTAR AS BUNDLE_CARPAN,
                     MB.KODU AS BIRIM, MB.CARPAN1, MB.CARPAN2,
-                    (SELECT COALESCE(SUM(MIKTAR), 0) FROM LANRERO_{ firma_kod }_FSATIR WHERE SEVK_SATIR_ID = S.ID AND TURU = ({ int_list(type) })) AS YM
+                    (SELECT COALESCE(SUM(MIKTAR), 0) FROM LANRERO_{ firma_kod }_FSATIR WHERE SEVK_SATIR_ID = S.ID AND TURU IN ({ int_list(type) })) AS YM
                 From LANRERO_{ firma_kod }_SEVKIYAT_V2_S AS S
                 LEFT OUTER JOIN LANRERO_{ firma_kod }_SIPARIS_S AS SS ON SS.ID = S.SIPARIS_S_ID
                 LEFT OUTER JOIN LANRERO_{ firma_kod }_MALZEME AS MAL ON MAL.ID = S.URUN_ID
@@ -133,7 +133,7 @@ namespace DORROLOR.data
                                 WHERE SS.ID = { s.SIPARIS_SATIR_ID }
                                 GROUP BY SS.ID, SS.ITEM_ID, SS.BIRIM_ID, SS.MIKTAR, SS.CARPAN1, SS.CARPAN2");
 
-                string s_d = result.FirstOrDefault().Values.FirstOrDefault().ToString();
+                string s_d = result.FirstOrDefault()?.Values.FirstOrDefault()?.ToString();
                 if (String.IsNullOrEmpty(s_d) || convert._to_double(s_d) > 0)
                 {
                     list.Add(s);
@@ -224,7 +224,7 @@ namespace DORROLOR.data
 
                 object o_d = query_.FirstOrDefault();
 
-                if (o_d != null)
+                if (o_d != null && !(o_d is DBNull))
                 {
                     double d = convert._to_double(o_d);
                     if (d <= 0)
@@ -241,7 +241,7 @@ namespace DORROLOR.data
             {
                 toplam__ = 2;
             }
-            else if (item_count_0 < item_count)
+            else if (item_count_0 > 0)
             {
                 toplam__ = 1;
             }
@@ -254,7 +254,9 @@ namespace DORROLOR.data
             dbc_sql.query(
                 $@"UPDATE LANRERO_{firma_kod}_SEVKIYAT_V2_B SET KILIT = 1, KILIT_USER_ID = {KULLANICI_ID} WHERE ID = {ID}");
             await Task.Delay(1_200_000);
-            unlock_(firma_kod, ID);
+            // Only a lock that this user still holds is released, not one taken since by another user.
+            dbc_sql.query($@"UPDATE LANRERO_{firma_kod}_SEVKIYAT_V2_B SET KILIT = 0, KILIT_USER_ID = NULL WHERE ID = @ID AND KILIT_USER_ID = @KULLANICI_ID",
+                new Dictionary<string, object> { { "@ID", ID }, { "@KULLANICI_ID", KULLANICI_ID } });
         }
 
         public static void set_as_shiped(string firma_kod, int ID)

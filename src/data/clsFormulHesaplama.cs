@@ -165,11 +165,9 @@ namespace DORROLOR.data
         }
 
         //Soğuk Çekme Tel
-        private double formul10(double cap, double kilo)
+        private double formul10(double cap, double boy)
         {
-            // Divides by kilo instead of multiplying by a length, so it ignores _boy and needs a
-            // non-zero kilo.
-            return (Math.Pow(cap, 2) * .00616) / kilo;
+            return Math.Pow(cap, 2) * .00616 * boy / 1000;
         }
 
 
@@ -180,7 +178,7 @@ namespace DORROLOR.data
         }
 
         /// <summary>
-        /// Returns 0 when no branch matches. Only formul10 uses kilo.
+        /// Returns 0 when no branch matches. No formula uses kilo.
         /// </summary>
         public double formulGetir(string skl, string yzy, double cap_kalinlik, double en_et, double _boy, double kilo)
         {
@@ -195,7 +193,7 @@ namespace DORROLOR.data
                 else if (skl == "YUVARLAK" && yzy == "DÖVME")
                     y = formul2(cap_kalinlik, _boy);
                 else if (skl == "TEL" && yzy == "SOĞUK")
-                    y = formul10(cap_kalinlik, kilo);
+                    y = formul10(cap_kalinlik, _boy);
                 else if (skl == "LAMA" && yzy == "HADDE" || skl == "KARE" && yzy == "HADDE" || skl == "RULO" && yzy == "HADDE")
                     y = formul3(cap_kalinlik, en_et, _boy);
                 else if (skl == "LAMA" && yzy == "SOĞUK" || skl == "RULO" && yzy == "SOĞUK" || skl == "KARE" && yzy == "SOĞUK")
@@ -214,7 +212,7 @@ namespace DORROLOR.data
             else if (skl == "YUVARLAK")
                 y = formul1(cap_kalinlik, _boy);
             else if (skl == "TEL")
-                y = formul10(cap_kalinlik, kilo);
+                y = formul10(cap_kalinlik, _boy);
             else if (skl == "LAMA" || skl == "RULO")
                 y = formul3(cap_kalinlik, en_et, _boy);
             else if (skl == "KARE")
@@ -228,9 +226,12 @@ namespace DORROLOR.data
             else if (skl == "KÖŞEBENT")
                 y = formul9(cap_kalinlik, en_et, _boy);
 
-            // This second chain runs after either branch. On a match it overwrites y, so for those
-            // pairs the config switch makes no difference; TEL, KÖŞEBENT and unmatched pairs keep
-            // the earlier result.
+            // The shape-only result stands without the "is_yukselen" switch.
+            if (_io._config_value("is_yukselen") != "true")
+                return y;
+
+            // This second chain runs after the "is_yukselen" block. On a match it overwrites y;
+            // TEL, KÖŞEBENT and unmatched pairs keep the earlier result.
             if (skl == "YUVARLAK" && yzy == "HADDE" || skl == "YUVARLAK" && yzy == "K.SOYMA" || skl == "YUVARLAK" && yzy == "TORNALI" || skl == "YUVARLAK" && yzy == "SOĞUK" || skl == "YUVARLAK" && yzy == "Y.DOĞ." || skl == "MİL" && yzy == "SOĞUK" || skl == "OTOMAT" && yzy == "HADDE" || skl == "OTOMAT" && yzy == "SOĞUK")
                 y = formul1(cap_kalinlik, _boy);
             else if (skl == "YUVARLAK" && yzy == "DÖVME")

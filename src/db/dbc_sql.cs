@@ -26,6 +26,7 @@ namespace DORROLOR.db
         /// </summary>
         public static List<Dictionary<string, object>> query(string CommandText, Dictionary<string, object> parameters)
         {
+            SqlDataReader _reader = null;
             try
             {
                 SqlCommand cmd = new SqlCommand
@@ -37,7 +38,7 @@ namespace DORROLOR.db
                     foreach (var item in parameters)
                         cmd.Parameters.AddWithValue(item.Key, item.Value);
 
-                SqlDataReader _reader = dbc.exec(cmd);
+                _reader = dbc.exec(cmd);
 
                 if (_reader == null)
                 {
@@ -78,6 +79,8 @@ namespace DORROLOR.db
             catch (Exception e)
             {
                 Console.WriteLine(e);
+                // An open reader would keep the shared connection busy for every later command.
+                _reader?.Close();
                 return null;
             }
         }

@@ -149,6 +149,10 @@ namespace DORROLOR.Tests
             var in_ = api_client.rows("SELECT ADRESID, G_C, TURU FROM LANRERO_001_ADRES_SATIRLARI WHERE LOT_NO = 'P1'").Single();
             Assert.Equal(30, in_["TURU"]);
             Assert.Equal(false, in_["G_C"]);
+
+            api_client.run("UPDATE LANRERO_GENEL_PARAMETRELER SET LOT_TAKIBINDE_TARIH_KONTROLU_OLACAK = 0;");
+            Assert.True((bool)api.call("productions_set", document(lines: new[] { line(100, 1001, 4, "P2", 11) }))["success"]);
+            Assert.Equal(new System.DateTime(2099, 12, 31), api_client.rows("SELECT SKT FROM LANRERO_001_SERILOT WHERE LOT_NO = 'P2'").Single()["SKT"]);
         }
 
         [Fact]
