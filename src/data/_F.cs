@@ -181,18 +181,18 @@ namespace DORROLOR.data
                 string LOT_NO = String.IsNullOrEmpty(items[i].lot_no) ? items[i].lot_no : items[i].lot_no;
                 if (String.IsNullOrEmpty(LOT_NO))
                 {
-                    return _msg;
+                    continue;
                 }
 
                 product_dto_comp _product_dto_comp = _SERILOT.get__view_v2(firma_kod, AMBAR_ID, items[i].stuff_id, LOT_NO);
                 if (_product_dto_comp == null)
                 {
-                    return _msg;
+                    continue;
                 }
 
                 if (_product_dto_comp.amount_depo <= 0)
                 {
-                    return _msg;
+                    continue;
                 }
 
                 Console.WriteLine("firma_kod: " + firma_kod);
@@ -500,6 +500,7 @@ namespace DORROLOR.data
                             SELECT SCOPE_IDENTITY();");
             if (q_out == null || q_out.FirstOrDefault() == null || q_out.FirstOrDefault().Values == null || q_out.FirstOrDefault().Values.Count == 0)
             {
+                _msg.success = false;
                 _msg.str = "FBASLIK_ID not found!";
                 return _msg;
             }
@@ -577,6 +578,7 @@ namespace DORROLOR.data
                             SELECT SCOPE_IDENTITY();");
             if (q_out == null || q_out.FirstOrDefault() == null || q_out.FirstOrDefault().Values == null || q_out.FirstOrDefault().Values.Count == 0)
             {
+                _msg.success = false;
                 _msg.str = "FBASLIK_ID not found!";
                 return _msg;
             }
@@ -1570,7 +1572,8 @@ namespace DORROLOR.data
                 }
                 int DOCUMENT_ID = convert._to_int(q_out.FirstOrDefault().Values.First());
 
-                set_consumption_items(firma_kod, KULLANICI_ID, DOCUMENT_ID, group.ToList(), AMBAR_ID, TARIH, SAAT, out lot_inserted);
+                set_consumption_items(firma_kod, KULLANICI_ID, DOCUMENT_ID, group.ToList(), AMBAR_ID, TARIH, SAAT, out int group_lot_inserted);
+                lot_inserted += group_lot_inserted;
             }
 
             if (lot_inserted == 0)
@@ -1724,7 +1727,7 @@ namespace DORROLOR.data
             }
 
             Dictionary<string, object> r1 = query($@"
-                    SELECT COUNT(FS.MIKTAR) AS amount_total
+                    SELECT SUM(FS.MIKTAR) AS amount_total
                     FROM LANRERO_{firma_kod}_FBASLIK AS FB
                     LEFT OUTER JOIN LANRERO_{firma_kod}_FSATIR AS FS ON FS.BASLIK_ID = FB.ID
                     WHERE FB.ID = {BASLIK_ID}").First();
@@ -1915,7 +1918,7 @@ namespace DORROLOR.data
             }
             else
             {
-                n = convert._to_int(n_.First().Values.First());
+                n = n_.Count;
             }
 
             string q2 = string.Format(
@@ -2016,14 +2019,15 @@ namespace DORROLOR.data
         {
             double d = 0;
             List<Dictionary<string, object>> n_ = dbc_sql.query($@"SELECT SUM(Fire) AS Fire
-                    FROM vw_KasapKaydi{firma_kod}");
+                    FROM vw_KasapKaydi{firma_kod}
+                    WHERE Tarih BETWEEN @dt_start AND @dt_end", new Dictionary<string, object> { { "@dt_start", dt_start }, { "@dt_end", dt_end } });
             if (n_.Count == 0 || n_.First().Count() == 0)
             {
                 d = 0;
             }
             else
             {
-                d = convert._to_int(n_.First().Values.First());
+                d = convert._to_double(n_.First().Values.First());
             }
             return d;
         }
@@ -2033,7 +2037,8 @@ namespace DORROLOR.data
             List<model.dto.report_wastage> items = new List<model.dto.report_wastage>();
             List<Dictionary<string, object>> n_ = dbc_sql.query($@"SELECT Malzeme AS name, SUM(Fire) AS amount
                     FROM vw_KasapKaydi{firma_kod}
-                    GROUP BY Malzeme");
+                    WHERE Tarih BETWEEN @dt_start AND @dt_end
+                    GROUP BY Malzeme", new Dictionary<string, object> { { "@dt_start", dt_start }, { "@dt_end", dt_end } });
             if (n_ != null)
             {
                 items = n_.Select(x => new model.dto.report_wastage(x)).ToList();
@@ -2045,14 +2050,15 @@ namespace DORROLOR.data
         {
             double d = 0;
             List<Dictionary<string, object>> n_ = dbc_sql.query($@"SELECT SUM([Fire Oranı]) / COUNT(*) AS Fire_Orani
-                    FROM vw_KasapKaydi{firma_kod}");
+                    FROM vw_KasapKaydi{firma_kod}
+                    WHERE Tarih BETWEEN @dt_start AND @dt_end", new Dictionary<string, object> { { "@dt_start", dt_start }, { "@dt_end", dt_end } });
             if (n_.Count == 0 || n_.First().Count() == 0)
             {
                 d = 0;
             }
             else
             {
-                d = convert._to_int(n_.First().Values.First());
+                d = convert._to_double(n_.First().Values.First());
             }
             return d;
         }
@@ -2074,7 +2080,7 @@ namespace DORROLOR.data
             }
             else
             {
-                n = convert._to_int(n_.First().Values.First());
+                n = n_.Count;
             }
 
             List<Dictionary<string, object>> q1 = dbc_sql.query(
@@ -2142,9 +2148,9 @@ namespace DORROLOR.data
                 $@"
                 SELECT SUM(Miktar) AS Miktar, Malzeme FROM (
                     SELECT * FROM vw_KofteHarciUretimi{firma_kod}
-                    UNION
+                    UNION ALL
                     SELECT * FROM vw_MarinasyonUretimi{firma_kod}
-                    UNION
+                    UNION ALL
                     SELECT * FROM vw_KofteUretimi{firma_kod}
                     ) Y
                 WHERE CONVERT(DATE, Tarih) BETWEEN CONVERT(DATE, '{convert._to_string(dt_start)}') AND CONVERT(DATE, '{convert._to_string(dt_end)}')
@@ -2162,7 +2168,7 @@ namespace DORROLOR.data
                     $@"
                     SELECT SUM(Miktar) FROM (
                         SELECT Miktar FROM vw_KofteHarciTuketimi{firma_kod} WHERE Malzeme = '{sql_text(Malzeme)}'
-                        UNION
+                        UNION ALL
                         SELECT Miktar FROM vw_MarinasyonTuketimi{firma_kod} WHERE Malzeme = '{sql_text(Malzeme)}'
                         ) Y");
                 double miktar_produce = 0;
