@@ -477,7 +477,7 @@ namespace DORROLOR.data
                 dbc_sql.query(string.Format(@"INSERT INTO LANRERO_{0}_SERILOT_SAYIMI 
                                 (SAYIM_SATIR_ID, MIKTAR, SKT, LOT_NO, GUI)
                                 VALUES
-                                ({1}, {2}, @SKT, '{4}', '{5}')", firma_kod, SAYIM_SATIR_ID, convert._to_string(MIKTAR), sql_str(SKT), sql_str(LOT_NO), gid), SKT_);
+                                ({1}, {2}, @SKT, '{3}', '{4}')", firma_kod, SAYIM_SATIR_ID, convert._to_string(MIKTAR), sql_str(LOT_NO), gid), SKT_);
                 serilot_sayim = get_sayim_(firma_kod, LOT_NO, SAYIM_SATIR_ID);
             }
             return serilot_sayim;
@@ -566,9 +566,9 @@ namespace DORROLOR.data
                                                 INSERT INTO LANRERO_{16}_SERILOT 
                                                 (TURU, SATIR_ID, ITEM_ID, BIRIM_ID, MIKTAR, LOT_NO, G_C, SKT, AMBAR_ID, PERSONEL_ID, FIS_KILIT, CARI_ID, ACIKLAMA)
                                                 VALUES
-                                                ({17}, '{18}', '{19}', '{20}', '{21}', '{22}', '{23}', @SKT, '{25}', '{26}', 0, '{27}', '{28}');
+                                                ({17}, '{18}', '{19}', '{20}', '{21}', '{22}', '{23}', @SKT, '{24}', '{25}', 0, '{26}', '{27}');
                                                 SELECT SCOPE_IDENTITY();
-                                            END", firma_kod, sql_str(LOT_NO), ITEM_ID, BIRIM_ID, FSATIR_ID, firma_kod, MIKTAR_, sql_str(LOT_NO), ITEM_ID, BIRIM_ID, FSATIR_ID, firma_kod, sql_str(LOT_NO), ITEM_ID, BIRIM_ID, FSATIR_ID, firma_kod, TURU, FSATIR_ID, ITEM_ID, BIRIM_ID, MIKTAR_, sql_str(LOT_NO), sql_str(G_C), SKT, AMBAR_ID, PERSONEL_ID, CARI_, sql_str(ACIKLAMA)), SKT_);
+                                            END", firma_kod, sql_str(LOT_NO), ITEM_ID, BIRIM_ID, FSATIR_ID, firma_kod, MIKTAR_, sql_str(LOT_NO), ITEM_ID, BIRIM_ID, FSATIR_ID, firma_kod, sql_str(LOT_NO), ITEM_ID, BIRIM_ID, FSATIR_ID, firma_kod, TURU, FSATIR_ID, ITEM_ID, BIRIM_ID, MIKTAR_, sql_str(LOT_NO), sql_str(G_C), AMBAR_ID, PERSONEL_ID, CARI_, sql_str(ACIKLAMA)), SKT_);
                 if (result.Any() && result.First().Values.First() != null)
                 {
                     ID = convert._to_int(result.First().Values.First());
@@ -584,9 +584,9 @@ namespace DORROLOR.data
                                                 INSERT INTO LANRERO_{7}_SERILOT_SAYIMI
                                                 (SAYIM_SATIR_ID, MIKTAR, LOT_NO, SKT, OKUNMA_TARIHI)
                                                 VALUES
-                                                ('{8}', '{9}', '{10}', @SKT, '{12}');
+                                                ('{8}', '{9}', '{10}', @SKT, '{11}');
                                                 --
-                                            END", firma_kod, sql_str(LOT_NO), SAYIM_SATIR_ID, firma_kod, MIKTAR_, sql_str(LOT_NO), SAYIM_SATIR_ID, firma_kod, SAYIM_SATIR_ID, MIKTAR_, sql_str(LOT_NO), SKT, sql_str(OKUNMA_TARIHI)), SKT_);
+                                            END", firma_kod, sql_str(LOT_NO), SAYIM_SATIR_ID, firma_kod, MIKTAR_, sql_str(LOT_NO), SAYIM_SATIR_ID, firma_kod, SAYIM_SATIR_ID, MIKTAR_, sql_str(LOT_NO), sql_str(OKUNMA_TARIHI)), SKT_);
             }
             return true;
 

@@ -8,8 +8,8 @@ namespace DORROLOR.model.pay_garanti
     {
         public model_3d_response() { }
         /// <summary>
-        /// Keys read before the try block are required and throw KeyNotFoundException if missing,
-        /// but for the provision password, which the bank's form need not carry.
+        /// The keys up to lang are required and throw KeyNotFoundException if missing, but for the
+        /// provision password, which the bank's form need not carry.
         /// </summary>
         public model_3d_response(Dictionary<string, string> dic) {
             terminalid = dic["terminalid"];
@@ -40,34 +40,27 @@ namespace DORROLOR.model.pay_garanti
             apiversion = dic["apiversion"];
             lang = dic["lang"];
             // Each of these keys may be missing; a missing one leaves only its own field null.
-            try
-            {
-                eci = dic.GetValueOrDefault("eci");
-                cavv = dic.GetValueOrDefault("cavv");
-                xid = dic.GetValueOrDefault("xid");
-                md = dic.GetValueOrDefault("md");
-                hash = dic.GetValueOrDefault("hash");
-                authcode = dic.GetValueOrDefault("authcode");
-                version = dic.GetValueOrDefault("version");
-                paressyntaxok = dic.GetValueOrDefault("paressyntaxok");
-                paresverified = dic.GetValueOrDefault("paresverified");
-                txnstatus = dic.GetValueOrDefault("txnstatus");
-                ireqcode = dic.GetValueOrDefault("ireqcode");
-                ireqdetail = dic.GetValueOrDefault("ireqdetail");
-                vendorcode = dic.GetValueOrDefault("vendorcode");
-                cavvalgorithm = dic.GetValueOrDefault("cavvalgorithm");
-                hostmsg = dic.GetValueOrDefault("hostmsg");
-                transid = dic.GetValueOrDefault("transid");
-                hostrefnum = dic.GetValueOrDefault("hostrefnum");
-                rnd = dic.GetValueOrDefault("rnd");
-                hashparams = dic.GetValueOrDefault("hashparams");
-                hashparamsval = dic.GetValueOrDefault("hashparamsval");
-                MaskedPan = dic.GetValueOrDefault("MaskedPan");
-            }
-            catch (Exception)
-            {
-
-            }
+            eci = dic.GetValueOrDefault("eci");
+            cavv = dic.GetValueOrDefault("cavv");
+            xid = dic.GetValueOrDefault("xid");
+            md = dic.GetValueOrDefault("md");
+            hash = dic.GetValueOrDefault("hash");
+            authcode = dic.GetValueOrDefault("authcode");
+            version = dic.GetValueOrDefault("version");
+            paressyntaxok = dic.GetValueOrDefault("paressyntaxok");
+            paresverified = dic.GetValueOrDefault("paresverified");
+            txnstatus = dic.GetValueOrDefault("txnstatus");
+            ireqcode = dic.GetValueOrDefault("ireqcode");
+            ireqdetail = dic.GetValueOrDefault("ireqdetail");
+            vendorcode = dic.GetValueOrDefault("vendorcode");
+            cavvalgorithm = dic.GetValueOrDefault("cavvalgorithm");
+            hostmsg = dic.GetValueOrDefault("hostmsg");
+            transid = dic.GetValueOrDefault("transid");
+            hostrefnum = dic.GetValueOrDefault("hostrefnum");
+            rnd = dic.GetValueOrDefault("rnd");
+            hashparams = dic.GetValueOrDefault("hashparams");
+            hashparamsval = dic.GetValueOrDefault("hashparamsval");
+            MaskedPan = dic.GetValueOrDefault("MaskedPan");
 
 
     }
