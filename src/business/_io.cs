@@ -102,12 +102,12 @@ namespace DORROLOR.business
         /// </summary>
         public static string read_text(string filename)
         {
-            string mdd = model.entity.directory_current + "/";
-            if (!File.Exists(mdd + filename))
+            string path = model.entity.directory_current + "/";
+            if (!File.Exists(path + filename))
             {
                 return "";
             }
-            return File.ReadAllText(mdd + filename);
+            return File.ReadAllText(path + filename);
         }
         /// <summary>
         /// read_text

@@ -280,7 +280,7 @@ namespace DORROLOR.ctrl
         {
             firma_kod = sql_name(firma_kod);
 
-            List<Dictionary<string, object>> res_0 = dbc_sql.query(string.Format(@"SELECT Personel, sum(Miktar) Miktar 
+            List<Dictionary<string, object>> res_count = dbc_sql.query(string.Format(@"SELECT Personel, sum(Miktar) Miktar 
                                         FROM vw_DonerUretimi{0} 
                                         WHERE Tarih BETWEEN '{1}' AND '{2}'
                                         group by Personel"
@@ -288,8 +288,8 @@ namespace DORROLOR.ctrl
                                                                     , convert._to_string(dt_start)
                                                                     , convert._to_string(dt_end)));
 
-            if (res_0.Count() > 0 && res_0.First().Count() > 0)
-                n = res_0.Count();
+            if (res_count.Count() > 0 && res_count.First().Count() > 0)
+                n = res_count.Count();
             else
                 n = 0;
 
@@ -312,7 +312,7 @@ namespace DORROLOR.ctrl
         {
             firma_kod = sql_name(firma_kod);
 
-            List<Dictionary<string, object>> res_0 = dbc_sql.query(string.Format(@"SELECT Personel, Malzeme
+            List<Dictionary<string, object>> res_count = dbc_sql.query(string.Format(@"SELECT Personel, Malzeme
                                         FROM vw_KasapKaydi{0}
                                         WHERE Tarih BETWEEN '{1}' AND '{2}'
                                         group by Personel, Malzeme"
@@ -320,8 +320,8 @@ namespace DORROLOR.ctrl
                                                                     , convert._to_string(dt_start)
                                                                     , convert._to_string(dt_end)));
 
-            if (res_0.Count() > 0 && res_0.First().Count() > 0)
-                n = res_0.Count();
+            if (res_count.Count() > 0 && res_count.First().Count() > 0)
+                n = res_count.Count();
             else
                 n = 0;
 

@@ -380,18 +380,18 @@ namespace DORROLOR.ctrl
                 if (_SERILOT_VIEWs.Count() == 1)
                 {
                     SERILOT_VIEW _SERILOT_VIEW = _SERILOT_VIEWs.First();
-                    var _SERILOT_VIEW_sa = _BARCODE.get_barcode_malzeme_by_address(_FIRMA.KODU, kodu, _SERILOT_VIEW.AMBAR_ID, scan_all).Where(x => x.AMBAR_ID > 0 && x.MIKTAR > 0).ToList();
-                    if (_SERILOT_VIEW_sa == null || _SERILOT_VIEW_sa.Count() == 0)
+                    var _SERILOT_VIEWs_address = _BARCODE.get_barcode_malzeme_by_address(_FIRMA.KODU, kodu, _SERILOT_VIEW.AMBAR_ID, scan_all).Where(x => x.AMBAR_ID > 0 && x.MIKTAR > 0).ToList();
+                    if (_SERILOT_VIEWs_address == null || _SERILOT_VIEWs_address.Count() == 0)
                     {
                         _response_scan_all = new response_scan_all(_FIRMA.KODU,_SERILOT_VIEWs, true, true);
                     }
-                    else if (_SERILOT_VIEW_sa.Count() > 1)
+                    else if (_SERILOT_VIEWs_address.Count() > 1)
                     {
-                        _response_scan_all = new response_scan_all(_FIRMA.KODU,_SERILOT_VIEW_sa, false, true);
+                        _response_scan_all = new response_scan_all(_FIRMA.KODU,_SERILOT_VIEWs_address, false, true);
                     }
                     else
                     {
-                        SERILOT_VIEW _SERILOT_VIEW_select = _SERILOT_VIEW_sa.First();
+                        SERILOT_VIEW _SERILOT_VIEW_select = _SERILOT_VIEWs_address.First();
                         _SERILOT_VIEW.is_party = false;
                         _SERILOT_VIEW.ADRES_ID = _SERILOT_VIEW_select.ADRES_ID;
                         _SERILOT_VIEW.ADRES = _SERILOT_VIEW_select.ADRES;
@@ -413,8 +413,8 @@ namespace DORROLOR.ctrl
                 }
                 else
                 {
-                    var _SERILOT_VIEWa = _BARCODE.get_barcode_malzeme_by_address(_FIRMA.KODU, kodu, (int)AMBAR_ID, scan_all).Where(x => x.AMBAR_ID > 0 && x.MIKTAR > 0).ToList();
-                    _response_scan_all = new response_scan_all(_FIRMA.KODU,_SERILOT_VIEWa, _SERILOT_VIEWa.Count() == 1, false);
+                    var _SERILOT_VIEWs_address = _BARCODE.get_barcode_malzeme_by_address(_FIRMA.KODU, kodu, (int)AMBAR_ID, scan_all).Where(x => x.AMBAR_ID > 0 && x.MIKTAR > 0).ToList();
+                    _response_scan_all = new response_scan_all(_FIRMA.KODU,_SERILOT_VIEWs_address, _SERILOT_VIEWs_address.Count() == 1, false);
                 }
             }
 
@@ -436,12 +436,12 @@ namespace DORROLOR.ctrl
                     }
                     catch (Exception) { }
 
-                    var _SERILOT_VIEW_s = _SERILOT.get_all_depot(_FIRMA.KODU, kodu, _SERILOT_VIEW.AMBAR_ID, _SERILOT_VIEW.ITEM_ID, _SERILOT_VIEW.BIRIM_ID);
+                    var _SERILOT_VIEWs_depot = _SERILOT.get_all_depot(_FIRMA.KODU, kodu, _SERILOT_VIEW.AMBAR_ID, _SERILOT_VIEW.ITEM_ID, _SERILOT_VIEW.BIRIM_ID);
                     response_scan_all _response_scan_all;
 
-                    if (_SERILOT_VIEW_s.Count() > 1)
+                    if (_SERILOT_VIEWs_depot.Count() > 1)
                     {
-                        _response_scan_all = new response_scan_all(_FIRMA.KODU,_SERILOT_VIEW_s, true, true);
+                        _response_scan_all = new response_scan_all(_FIRMA.KODU,_SERILOT_VIEWs_depot, true, true);
                     }
                     else
                     {
@@ -468,8 +468,8 @@ namespace DORROLOR.ctrl
                 }
                 else
                 {
-                    List<SERILOT_VIEW> _SERILOT_VIEWas = _SERILOT.get_all_depot(_FIRMA.KODU, kodu, (int)AMBAR_ID, (int)ITEM_ID, (int)BIRIM_ID);
-                    response_scan_all _response_scan_all = new response_scan_all(_FIRMA.KODU, _SERILOT_VIEWas, _SERILOT_VIEWas.Count() == 1, true);
+                    List<SERILOT_VIEW> _SERILOT_VIEWs_depot = _SERILOT.get_all_depot(_FIRMA.KODU, kodu, (int)AMBAR_ID, (int)ITEM_ID, (int)BIRIM_ID);
+                    response_scan_all _response_scan_all = new response_scan_all(_FIRMA.KODU, _SERILOT_VIEWs_depot, _SERILOT_VIEWs_depot.Count() == 1, true);
                     return Json(new msg(true, "", JsonConvert.SerializeObject(_response_scan_all)));
                 }
             }
@@ -739,7 +739,7 @@ namespace DORROLOR.ctrl
         }
         public ActionResult get_waybill_no(Dictionary<string, string> parameters, FIRMA _FIRMA)
         {
-            string FATIRSNO = @global.get_fish_no(_FIRMA.KODU, parameters["type"]);
+            string FATIRSNO = @global.get_fis_no(_FIRMA.KODU, parameters["type"]);
             if (String.IsNullOrEmpty(FATIRSNO))
             {
                 return Json(new msg(false, _languages.val(this.Request.Headers["lang"], "Server Error!")));

@@ -103,8 +103,8 @@ namespace DORROLOR.ctrl
         [HttpGet]
         [Route("/pay_test")]
         public ActionResult pay_test() {
-            msg _ = test_pay_garanti();
-            return File(Encoding.UTF8.GetBytes(_.data), "text/html");
+            msg _msg = test_pay_garanti();
+            return File(Encoding.UTF8.GetBytes(_msg.data), "text/html");
         }
 
         public static msg pay_3d(
@@ -328,7 +328,7 @@ namespace DORROLOR.ctrl
                         model.customer_self customer = _CARILER.get_(pay_3d_result._FIRMA.KODU, pay_3d_result.customer_id);
                         int payment_id = 0;
 
-                        var r9 = _CARI_ODEMELERI_V2.set(
+                        var _msg = _CARI_ODEMELERI_V2.set(
                             pay_3d_result._FIRMA.KODU,
                             pay_3d_result.customer_id,
                             1,
@@ -337,9 +337,9 @@ namespace DORROLOR.ctrl
                             pay_3d_result.response.customeripaddress,
                             ref payment_id
                             );
-                        if (!r9.success)
+                        if (!_msg.success)
                         {
-                            return r9.str;
+                            return _msg.str;
                         }
 
                         // İşlem fişi bilgilendirmesi

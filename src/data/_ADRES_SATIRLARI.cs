@@ -35,7 +35,7 @@ namespace DORROLOR.data
         /// The net quantity of an item (of a lot and a unit, when given) at an address; null when
         /// no address is given or nothing ever moved there.
         /// </summary>
-        public static ADRES_MALZEME quantity_MAZELE(string firma_kod, int ITEM_ID, int? ADRESID, string LOT_NO, int? BIRIM_ID = null)
+        public static ADRES_MALZEME quantity_MALZEME(string firma_kod, int ITEM_ID, int? ADRESID, string LOT_NO, int? BIRIM_ID = null)
         {
             if (!ADRESID.HasValue)
             {
@@ -127,7 +127,7 @@ namespace DORROLOR.data
             }
             foreach (var row in FSATIRs)
             {
-                ADRES_MALZEME _ADRES_MALZEME = quantity_MAZELE(firma_kod, row.ITEM_ID, row.ADRES_ID, row.LOT_NO, row.BIRIM_ID);
+                ADRES_MALZEME _ADRES_MALZEME = quantity_MALZEME(firma_kod, row.ITEM_ID, row.ADRES_ID, row.LOT_NO, row.BIRIM_ID);
                 if (_ADRES_MALZEME == null || _ADRES_MALZEME.QTY < row.MIKTAR * row.CARPAN1 * row.CARPAN2)
                 {
                     _msg.str = "Requested quantity is greater than depo quantity!";

@@ -38,7 +38,7 @@ namespace DORROLOR.data
                 q = " AND LANRERO_AMBARLAR.ADRESLEMELI_TAKIP = 0";
             }
 
-            string fis_no = DORROLOR.data.global.get_fish_no(firma_kod, "5152");
+            string fis_no = DORROLOR.data.global.get_fis_no(firma_kod, "5152");
 
             var result = dbc_sql.query("SELECT LANRERO_AMBARLAR.*, LANRERO_SUBELER.ACIKLAMASI as SUBE, LANRERO_FIRMALAR.FIRMA_UNVANI as FIRMA FROM LANRERO_AMBARLAR Left Outer Join LANRERO_FIRMALAR ON LANRERO_AMBARLAR.FIRMA_ID = LANRERO_FIRMALAR.ID Left Outer Join LANRERO_SUBELER ON LANRERO_AMBARLAR.SUBE_ID = LANRERO_SUBELER.ID " +
                                         $"Where LANRERO_AMBARLAR.FIRMA_ID = {FIRMA_ID}{q};");
@@ -84,7 +84,7 @@ namespace DORROLOR.data
             return ambar_;
         }
 
-        public static AMBAR_QUANTITY quantity_MAZELE(string firma_kod, int ITEM_ID, int AMBAR_ID)
+        public static AMBAR_QUANTITY quantity_MALZEME(string firma_kod, int ITEM_ID, int AMBAR_ID)
         {
             string query = string.Format(@"SELECT UPPER(AM.KODU) As [DEPOT_CODE], UPPER(AM.ACIKLAMASI) AS [DEPOT_NAME]
                                         ,  SUM(ST.[BIRIM ADET]) AS [UNIT_QTY], MB.KODU AS [UNIT_NAME] 

@@ -80,7 +80,7 @@ namespace DORROLOR.data
             // get no such key rather than "0".
             if (ADRES_ID != null)
             {
-                var address_item = _ADRES_SATIRLARI.quantity_MAZELE(firma_kod, convert._to_int(reader["ITEM_ID"]), ADRES_ID, "", convert._to_int(reader["BIRIM_ID"]));
+                var address_item = _ADRES_SATIRLARI.quantity_MALZEME(firma_kod, convert._to_int(reader["ITEM_ID"]), ADRES_ID, "", convert._to_int(reader["BIRIM_ID"]));
                 if(address_item != null)
                 {
                     reader.Add("MIKTAR_BOLUM", convert._to_string(address_item.QTY));
@@ -135,7 +135,7 @@ namespace DORROLOR.data
             reader.Add("check_party_exp_date", _GENEL_PARAMETERLER.get_check_party_exp_date());
             if (ADRES_ID != null)
             {
-                var address_item = _ADRES_SATIRLARI.quantity_MAZELE(firma_kod, convert._to_int(reader["ITEM_ID"]), ADRES_ID, "", convert._to_int(reader["BIRIM_ID"]));
+                var address_item = _ADRES_SATIRLARI.quantity_MALZEME(firma_kod, convert._to_int(reader["ITEM_ID"]), ADRES_ID, "", convert._to_int(reader["BIRIM_ID"]));
                 if (address_item != null)
                 {
                     reader.Add("MIKTAR_BOLUM", convert._to_string(address_item.QTY));
@@ -194,7 +194,7 @@ namespace DORROLOR.data
         /// Returns the raw barcode row, or null for an empty barcode, no match or any exception.
         /// The exception is only written to the console.
         /// </summary>
-        public static BAARKOD get_(string firma_kod, string barcode)
+        public static BARKOD_KAYIT get_(string firma_kod, string barcode)
         {
             try
             {
@@ -207,7 +207,7 @@ namespace DORROLOR.data
 
                 if (crud == null || !crud.Any()) { return null; }
 
-                return new BAARKOD(crud.First());
+                return new BARKOD_KAYIT(crud.First());
             }
             catch (Exception ex)
             {
@@ -251,11 +251,11 @@ namespace DORROLOR.data
                                             WHERE (B.BARKOD = '{sql_text(barcode)}' OR B.BARKOD = '{sql_text(barcode_trim)}')";
             }
 
-            List<Dictionary<string, object>> quary = dbc_sql.query(sql);
+            List<Dictionary<string, object>> query = dbc_sql.query(sql);
 
-            if (!quary.Any()) { return result; }
+            if (!query.Any()) { return result; }
 
-            result = quary.Select(x => new SERILOT_VIEW(x)).ToList();
+            result = query.Select(x => new SERILOT_VIEW(x)).ToList();
 
             return result;
         }
@@ -302,12 +302,12 @@ namespace DORROLOR.data
                                             WHERE (B.BARKOD = '{sql_text(barcode)}' OR B.BARKOD = '{sql_text(barcode_trim)}') AND ADS.AMBAR_ID = {AMBAR_ID} AND AMB.ID IS NOT NULL ";
             }
 
-            List<Dictionary<string, object>> quary = dbc_sql.query(sql);
+            List<Dictionary<string, object>> query = dbc_sql.query(sql);
 
-            if (!quary.Any()) { return result; }
+            if (!query.Any()) { return result; }
 
             // One stock query runs per returned row.
-            foreach(var item in quary)
+            foreach(var item in query)
             {
                 string BIRIM_ID = item["BIRIM_ID"].ToString();
 
@@ -315,7 +315,7 @@ namespace DORROLOR.data
                 item.Add("MIKTAR", convert._to_string(_MALZEME.get_QTY(firma_kod, convert._to_int(item["ITEM_ID"]), convert._to_int(item["AMBAR_ID"]),  convert._to_int(item["ADRES_ID"]))));
             }
 
-            result = quary.Select(x => new SERILOT_VIEW(x)).ToList();
+            result = query.Select(x => new SERILOT_VIEW(x)).ToList();
 
             return result;
         }

@@ -311,9 +311,9 @@ namespace DORROLOR.data
                     return _msg;
                 }
 
-                double aktile = FSATIR_min.MIKTAR;
+                double MIKTAR_min = FSATIR_min.MIKTAR;
                 double bundle_m = _BUNDLE_MALZEME_min.MIKTAR;
-                int BUNDLE_COUNT = (int)(aktile / bundle_m);
+                int BUNDLE_COUNT = (int)(MIKTAR_min / bundle_m);
 
                 foreach (var BUNDLE_MALZEME in _BUNDLE_MALZEMEs)
                 {
@@ -326,10 +326,10 @@ namespace DORROLOR.data
                         BUNDLE_ACIKLAMASIs = (BUNDLE_ACIKLAMASIs == "" ? BUNDLE_ACIKLAMASI : BUNDLE_ACIKLAMASIs + ", " + BUNDLE_ACIKLAMASI);
                         break;
                     }
-                    double aktile_ind = _FSATIR_CLIENT.MIKTAR;
+                    double MIKTAR_ind = _FSATIR_CLIENT.MIKTAR;
                     double bundle_m_ind = BUNDLE_MALZEME.MIKTAR;
 
-                    if (aktile_ind / bundle_m_ind != BUNDLE_COUNT)
+                    if (MIKTAR_ind / bundle_m_ind != BUNDLE_COUNT)
                     {
                         _msg.success = false;
                         BUNDLE_ACIKLAMASIs = (BUNDLE_ACIKLAMASIs == "" ? BUNDLE_ACIKLAMASI : BUNDLE_ACIKLAMASIs + ", " + BUNDLE_ACIKLAMASI);
@@ -364,8 +364,8 @@ namespace DORROLOR.data
             msg _msg = new msg();
             _msg.success = true;
 
-            int mis = 0;
-            int mm = 0;
+            int count_missing = 0;
+            int count_mismatch = 0;
 
             var g = FSATIRs.Where(
                 x => FSATIRs_db.Any(y => x.ITEM_ID == y.ITEM_ID && x.BIRIM_ID == y.BIRIM_ID)
@@ -403,14 +403,14 @@ namespace DORROLOR.data
                 {
                     _msg.success = false;
 
-                    mm += 1;
+                    count_mismatch += 1;
                 }
             }
 
             if (!_msg.success)
             {
                 _msg.str = _languages.val(lang, "item(s) are missing! item(s) do not match!");
-                _msg.str = _msg.str.Replace("{count_missing}", mis.ToString()).Replace("{count_missmatch}", mm.ToString());
+                _msg.str = _msg.str.Replace("{count_missing}", count_missing.ToString()).Replace("{count_missmatch}", count_mismatch.ToString());
             }
 
             return _msg;
@@ -524,7 +524,7 @@ namespace DORROLOR.data
 
             if (parameters["type"] == "plan")
             {
-                _SEVKIYAT.set_as_shiped(firma_kod, _F_CLIENT.BASLIK_ID);
+                _SEVKIYAT.set_as_shipped(firma_kod, _F_CLIENT.BASLIK_ID);
                 _SEVKIYAT.unlock_(firma_kod, _F_CLIENT.BASLIK_ID);
             }
 
@@ -601,7 +601,7 @@ namespace DORROLOR.data
 
             if (type == "plan")
             {
-                _SEVKIYAT.set_as_shiped(firma_kod, _waybill.task_id);
+                _SEVKIYAT.set_as_shipped(firma_kod, _waybill.task_id);
                 _SEVKIYAT.unlock_(firma_kod, _waybill.task_id);
             }
 

@@ -240,7 +240,7 @@ namespace DORROLOR.data
                 }
                 else
                 {
-                    AMBAR_QUANTITY = _AMBARLAR.quantity_MAZELE(firma_kod, ITEM_ID, AMBAR_ID);
+                    AMBAR_QUANTITY = _AMBARLAR.quantity_MALZEME(firma_kod, ITEM_ID, AMBAR_ID);
                     if (AMBAR_QUANTITY != null)
                     {
                         if (AMBAR_QUANTITY.UNIT_QTY > 0)
@@ -250,7 +250,7 @@ namespace DORROLOR.data
             }
             else
             {
-                ADRES_MALZEME = _ADRES_SATIRLARI.quantity_MAZELE(firma_kod, ITEM_ID, ADRESID, LOT_NO);
+                ADRES_MALZEME = _ADRES_SATIRLARI.quantity_MALZEME(firma_kod, ITEM_ID, ADRESID, LOT_NO);
             }
 
             if (AMBAR_QUANTITY != null)

@@ -57,7 +57,7 @@ namespace DORROLOR.data
             return db_result.Any();
         }
 
-        public static bool process_validate(string firma_kod, double SAYILAN_M, string LOT_NO, SAYIM_B sayim_b, BAARKOD barkod, out string str)
+        public static bool process_validate(string firma_kod, double SAYILAN_M, string LOT_NO, SAYIM_B sayim_b, BARKOD_KAYIT barkod, out string str)
         {
             str = "";
 
@@ -113,7 +113,7 @@ namespace DORROLOR.data
         public static SAYIM_S process(string firma_kod, int KULLANICI_ID, SAYIM_CLIENT _SAYIM_CLIENT, out bool success, out string str)
         {
             SAYIM_B sayim_b = SAYIM_B_GET_(firma_kod, _SAYIM_CLIENT.BASLIK_ID);
-            BAARKOD barkod = _BARCODE.get_(firma_kod, _SAYIM_CLIENT.kodu);
+            BARKOD_KAYIT barkod = _BARCODE.get_(firma_kod, _SAYIM_CLIENT.kodu);
 
             if (barkod == null)
             {

@@ -72,7 +72,7 @@ namespace DORROLOR.data
             if (result == null) { return null; };
             SERILOT_SAYIMI sl = new SERILOT_SAYIMI(result);
             sl.MIKTAR = get_amount(firma_kod, LOT_NO, ITEM_ID, AMBAR_ID);
-            ADRES_MALZEME adr_malzeme = _ADRES_SATIRLARI.quantity_MAZELE(firma_kod, ITEM_ID, ADRES_ID, LOT_NO);
+            ADRES_MALZEME adr_malzeme = _ADRES_SATIRLARI.quantity_MALZEME(firma_kod, ITEM_ID, ADRES_ID, LOT_NO);
             if (adr_malzeme != null)
             {
                 sl.MIKTAR = adr_malzeme.QTY;
@@ -89,7 +89,7 @@ namespace DORROLOR.data
             if (result == null) { return null; };
             lot_counting sl = new lot_counting(result);
             sl.amount = get_amount(firma_kod, LOT_NO, ITEM_ID, AMBAR_ID);
-            ADRES_MALZEME adr_malzeme = _ADRES_SATIRLARI.quantity_MAZELE(firma_kod, ITEM_ID, ADRES_ID, LOT_NO);
+            ADRES_MALZEME adr_malzeme = _ADRES_SATIRLARI.quantity_MALZEME(firma_kod, ITEM_ID, ADRES_ID, LOT_NO);
             if (adr_malzeme != null)
             {
                 sl.amount = adr_malzeme.QTY;
@@ -120,7 +120,7 @@ namespace DORROLOR.data
             }
             SERILOT_VIEW sl = new SERILOT_VIEW(result);
             sl.MIKTAR = get_amount(firma_kod, LOT_NO, ITEM_ID, AMBAR_ID);
-            ADRES_MALZEME adr_malzeme = _ADRES_SATIRLARI.quantity_MAZELE(firma_kod, ITEM_ID, ADRES_ID, LOT_NO, BIRIM_ID);
+            ADRES_MALZEME adr_malzeme = _ADRES_SATIRLARI.quantity_MALZEME(firma_kod, ITEM_ID, ADRES_ID, LOT_NO, BIRIM_ID);
             if (ADRES_ID != null && adr_malzeme == null)
             {
                 sl.MIKTAR = 0;
@@ -153,7 +153,7 @@ namespace DORROLOR.data
             }
             lot_view sl = new lot_view(result);
             sl.amount = get_amount(firma_kod, LOT_NO, ITEM_ID, AMBAR_ID);
-            ADRES_MALZEME adr_malzeme = _ADRES_SATIRLARI.quantity_MAZELE(firma_kod, ITEM_ID, ADRES_ID, LOT_NO, BIRIM_ID);
+            ADRES_MALZEME adr_malzeme = _ADRES_SATIRLARI.quantity_MALZEME(firma_kod, ITEM_ID, ADRES_ID, LOT_NO, BIRIM_ID);
             if (ADRES_ID != null && adr_malzeme == null)
             {
                 sl.amount = 0;
@@ -503,10 +503,10 @@ namespace DORROLOR.data
             && type != 6)
             {
                 string SIPARIS_SATIR_ID = dbc_sql.query(string.Format(@"SELECT SIPARIS_SATIR_ID FROM LANRERO_{0}_FSATIR WHERE ID = '{1}'", firma_kod, FSATIR_ID)).FirstOrDefault()["SIPARIS_SATIR_ID"].ToString();
-                Dictionary<string, object> sipaprow = dbc_sql.query(@"SELECT * FROM LANRERO_" + firma_kod + @"_SIPARIS_S WHERE ID = '" + SIPARIS_SATIR_ID + @"'").FirstOrDefault();
-                string BASLIKID = sipaprow["BASLIK_ID"].ToString();
-                Dictionary<string, object> sipabrow = dbc_sql.query(@"SELECT * FROM LANRERO_" + firma_kod + @"_SIPARIS_B WHERE ID = '" + BASLIKID + @"'").FirstOrDefault();
-                CARI_ = sipabrow["CARI_ID"].ToString();
+                Dictionary<string, object> SIPARIS_S_row = dbc_sql.query(@"SELECT * FROM LANRERO_" + firma_kod + @"_SIPARIS_S WHERE ID = '" + SIPARIS_SATIR_ID + @"'").FirstOrDefault();
+                string BASLIKID = SIPARIS_S_row["BASLIK_ID"].ToString();
+                Dictionary<string, object> SIPARIS_B_row = dbc_sql.query(@"SELECT * FROM LANRERO_" + firma_kod + @"_SIPARIS_B WHERE ID = '" + BASLIKID + @"'").FirstOrDefault();
+                CARI_ = SIPARIS_B_row["CARI_ID"].ToString();
             }
 
             if (string.IsNullOrEmpty(SKT))
@@ -674,11 +674,11 @@ namespace DORROLOR.data
         {
             check_firma_kod(firma_kod);
             Random random_generator = new Random();
-            bool lot_number_is_srial = _io._config_value("is_yukselen") == "true";
+            bool lot_number_is_serial = _io._config_value("is_yukselen") == "true";
             string LOT_NO;
             for (int i = 0; i < 10000; i++)
             {
-                if (lot_number_is_srial)
+                if (lot_number_is_serial)
                 {
                     LOT_NO = random_generator.Next(1, 999999).ToString().PadLeft(6, '0');
                 }
@@ -698,9 +698,9 @@ namespace DORROLOR.data
         public static List<Dictionary<string, object>> get_lot_weight(string firma_kod, int depo_id, int item_id, string lot)
         {
             check_firma_kod(firma_kod);
-            bool lot_number_is_srial = _io._config_value("is_yukselen") == "true";
+            bool lot_number_is_serial = _io._config_value("is_yukselen") == "true";
             string query = "";
-            if (lot_number_is_srial)
+            if (lot_number_is_serial)
             {
                 query = string.Format(@"SELECT SUM(CASE FB.G_C WHEN 0 THEN BOY ELSE 0 END)-SUM(CASE FB.G_C WHEN 0 THEN 0 ELSE BOY END) * -1 AS [KALAN_BOY],
                                              SUM(CASE FB.G_C WHEN 0 THEN [ANA MİKTAR] ELSE 0 END) - SUM(CASE FB.G_C WHEN 0 THEN 0 ELSE [ANA MİKTAR] END) * -1 [KALAN_KILO]

@@ -259,7 +259,7 @@ namespace DORROLOR.data
                 new Dictionary<string, object> { { "@ID", ID }, { "@KULLANICI_ID", KULLANICI_ID } });
         }
 
-        public static void set_as_shiped(string firma_kod, int ID)
+        public static void set_as_shipped(string firma_kod, int ID)
         {
             dbc_sql.query(
                 $@"UPDATE LANRERO_{firma_kod}_SEVKIYAT_V2_B SET TOPLAMA_DURUMU = 3 WHERE ID = {ID}");

@@ -11,7 +11,7 @@ namespace DORROLOR.data
         /// <summary>
         /// Returns null for an invalid firma_kod. Throws if the query returned null or no rows.
         /// </summary>
-        public static string get_fish_no(string firma_kod, string FIS_TIPI)
+        public static string get_fis_no(string firma_kod, string FIS_TIPI)
         {
             if (!is_valid_code(firma_kod))
                 return null;
@@ -24,7 +24,7 @@ namespace DORROLOR.data
         }
 
         /// <summary>
-        /// Same as get_fish_no but calls the sp_SIP_NO_ procedure.
+        /// Same as get_fis_no but calls the sp_SIP_NO_ procedure.
         /// </summary>
         public static string get_order_no(string firma_kod, string FIS_TIPI)
         {

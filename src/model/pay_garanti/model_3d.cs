@@ -79,18 +79,17 @@ namespace DORROLOR.model.pay_garanti
 
         public string hash_calc()
         {
-            var t1 = _io._config_value("pay_garanti_provisionpassword");
-            var t2 = _io._config_value("pay_garanti_storekey");
+            var provision_password = _io._config_value("pay_garanti_provisionpassword");
+            var storeKey = _io._config_value("pay_garanti_storekey");
             // The terminal id is prefixed with "0" before it is hashed together with the provision
             // password.
-            var t3 = "0" + this.terminalid;
+            var terminal_id = "0" + this.terminalid;
 
-            var t4 = stringify.sha1(t1 + t3).ToUpper();
-            string storeKey = t2;
+            var password_hash = stringify.sha1(provision_password + terminal_id).ToUpper();
 
             // The order of the fields is fixed by the hash format, so reordering them or changing
             // any value after hashing gives a different hash.
-            string hashstr = terminalid + orderid + txnamount + successurl + errorurl + txntype + txninstallmentcount + storeKey + t4;
+            string hashstr = terminalid + orderid + txnamount + successurl + errorurl + txntype + txninstallmentcount + storeKey + password_hash;
             string hash = stringify.sha1(hashstr).ToUpper();
             return hash;
         }

@@ -121,18 +121,16 @@ namespace DORROLOR.model.pay_garanti
         /// </summary>
         public string hash_calc(string amount)
         {
-            var t1 = _io._config_value("pay_garanti_provisionpassword");
-            var t2 = _io._config_value("pay_garanti_storekey");
+            var provision_password = _io._config_value("pay_garanti_provisionpassword");
             // The same "0"-prefixed terminal id derivation as the request, so the two must stay in
             // step.
-            var t3 = "0" + this.terminalid;
+            var terminal_id = "0" + this.terminalid;
 
-            var t4 = stringify.sha1(t1 + t3).ToUpper();
-            string storeKey = t2;
+            var password_hash = stringify.sha1(provision_password + terminal_id).ToUpper();
 
             // Uses the amount passed in rather than txnamount from the reply, so the caller
             // chooses which amount is checked.
-            string hashstr = orderid + terminalid + amount +t4;
+            string hashstr = orderid + terminalid + amount + password_hash;
             string hash = stringify.sha1(hashstr).ToUpper();
             return hash;
         }

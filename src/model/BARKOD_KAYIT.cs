@@ -6,18 +6,18 @@ namespace DORROLOR.model
     /// <summary>
     /// Barcode assigned to an item in a given unit.
     /// </summary>
-    public class BAARKOD
+    public class BARKOD_KAYIT
     {
         public int ID { get; set; }
         public int BIRIM_ID { get; set; }
         public int ITEM_ID { get; set; }
         public string BARKOD { get; set; }       
         public string MARKA_KODU { get; set; }
-        public BAARKOD() { }
+        public BARKOD_KAYIT() { }
         /// <summary>
         /// MARKA_KODU is optional and becomes "" when absent.
         /// </summary>
-        public BAARKOD(Dictionary<string, object> d)
+        public BARKOD_KAYIT(Dictionary<string, object> d)
         {
             ID = convert._to_int(d["ID"]);
             BIRIM_ID = convert._to_int(d["BIRIM_ID"]);
