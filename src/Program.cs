@@ -52,7 +52,7 @@ namespace DORROLOR
                 }
                 else host.RunAsCustomService();
             }
-            catch (Exception e) { Console.WriteLine(e); return 1; };
+            catch (Exception e) { Console.WriteLine(e); return 1; }
             return 0;
         }
         /// <summary>
@@ -64,7 +64,7 @@ namespace DORROLOR
 
             string response = "<GVPSRequest><Mode>PROD</Mode><Version>v0.01</Version><Terminal><ProvUserID>PROVAUT</ProvUserID><HashData>{hashdata}</HashData><UserID>{user_id}</UserID><ID>{terminal_id}</ID><MerchantID>{merchant_id}</MerchantID></Terminal><Customer><IPAddress>127.0.0.1</IPAddress><EmailAddress>user%40mail.example</EmailAddress></Customer><Order><OrderID>00e2c353-f05e-48ed-b372-8a34f575e2f5</OrderID></Order><Transaction><Type>sales</Type><Amount>100</Amount><CurrencyCode>949</CurrencyCode><CardholderPresentCode>13</CardholderPresentCode><MotoInd>H</MotoInd><Secure3D><AuthenticationCode>{authentication_code}</AuthenticationCode><SecurityLevel></SecurityLevel><TxnID>{txn_id}</TxnID><Md>{md}</Md></Secure3D></Transaction></GVPSRequest>";
 
-            Dictionary<string, string> d = stringify.xml_to_dictionary(response);
+            stringify.xml_to_dictionary(response);
 
             Console.WriteLine(response);
         }

@@ -21,7 +21,7 @@ namespace DORROLOR.business
             {
                 i = Convert.ToInt32(str);
             }
-            catch (Exception e)
+            catch (Exception)
             {
             }
             return i;
@@ -37,7 +37,7 @@ namespace DORROLOR.business
             {
                 i = Convert.ToInt32(str);
             }
-            catch (Exception e)
+            catch (Exception)
             {
 
             }
@@ -55,7 +55,7 @@ namespace DORROLOR.business
             {
                 i = Convert.ToInt32(str);
             }
-            catch (Exception e)
+            catch (Exception)
             {
 
             }
@@ -68,7 +68,7 @@ namespace DORROLOR.business
             {
                 i = Convert.ToInt32(str);
             }
-            catch (Exception e)
+            catch (Exception)
             {
 
             }
@@ -85,7 +85,7 @@ namespace DORROLOR.business
             {
                 i = Convert.ToInt64(str);
             }
-            catch (Exception e)
+            catch (Exception)
             {
 
             }
@@ -98,7 +98,7 @@ namespace DORROLOR.business
             {
                 i = Convert.ToInt64(str);
             }
-            catch (Exception e)
+            catch (Exception)
             {
 
             }
@@ -115,7 +115,7 @@ namespace DORROLOR.business
             {
                 i = Convert.ToInt64(str);
             }
-            catch (Exception e)
+            catch (Exception)
             {
 
             }
@@ -128,7 +128,7 @@ namespace DORROLOR.business
             {
                 i = Convert.ToInt64(str);
             }
-            catch (Exception e)
+            catch (Exception)
             {
 
             }
@@ -152,7 +152,7 @@ namespace DORROLOR.business
                 {
                     i = Convert.ToBoolean(str);
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
 
                 }
@@ -174,7 +174,7 @@ namespace DORROLOR.business
                 {
                     i = Convert.ToBoolean(str);
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
 
                 }
@@ -192,7 +192,7 @@ namespace DORROLOR.business
             {
                 i = Convert.ToBoolean(str);
             }
-            catch (Exception e)
+            catch (Exception)
             {
 
             }
@@ -205,7 +205,7 @@ namespace DORROLOR.business
             {
                 i = Convert.ToBoolean(str);
             }
-            catch (Exception e)
+            catch (Exception)
             {
 
             }
@@ -229,13 +229,13 @@ namespace DORROLOR.business
                 _str = _str.Replace(" ", "");
                 i = Convert.ToDouble(_str, CultureInfo.InvariantCulture);
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 try
                 {
                     i = Convert.ToDouble(str, CultureInfo.InvariantCulture);
                 }
-                catch (Exception ee)
+                catch (Exception)
                 {
 
                 }
@@ -256,12 +256,12 @@ namespace DORROLOR.business
                 _str = _str.Replace(" ", "");
                 i = Convert.ToDouble(_str, CultureInfo.InvariantCulture);
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 try
                 {
                     i = Convert.ToDouble(obj,CultureInfo.InvariantCulture);
-                }catch(Exception ee)
+                }catch (Exception)
                 {
 
                 }
@@ -280,7 +280,7 @@ namespace DORROLOR.business
             {
                 i = Convert.ToDouble(str, CultureInfo.InvariantCulture);
             }
-            catch (Exception e)
+            catch (Exception)
             {
             }
             return i;
@@ -292,7 +292,7 @@ namespace DORROLOR.business
             {
                 i = Convert.ToDouble(str.ToString(), CultureInfo.InvariantCulture);
             }
-            catch (Exception e)
+            catch (Exception)
             {
             }
             return i;
@@ -308,7 +308,7 @@ namespace DORROLOR.business
             {
                 dt = Convert.ToDateTime(str);
             }
-            catch (Exception e)
+            catch (Exception)
             {
 
             }
@@ -324,7 +324,7 @@ namespace DORROLOR.business
             {
                 dt = Convert.ToDateTime(str);
             }
-            catch (Exception e)
+            catch (Exception)
             {
 
             }
@@ -341,7 +341,7 @@ namespace DORROLOR.business
             {
                 dt = Convert.ToDateTime(str);
             }
-            catch (Exception e)
+            catch (Exception)
             {
 
             }
@@ -354,7 +354,7 @@ namespace DORROLOR.business
             {
                 dt = Convert.ToDateTime(str);
             }
-            catch (Exception e)
+            catch (Exception)
             {
 
             }
@@ -394,7 +394,7 @@ namespace DORROLOR.business
             {
                 str = dt.ToString(model.entity.dt_format);
             }
-            catch (Exception e)
+            catch (Exception)
             {
 
             }
@@ -412,7 +412,7 @@ namespace DORROLOR.business
             {
                 str = i.ToString();
             }
-            catch (Exception e)
+            catch (Exception)
             {
 
             }
@@ -426,9 +426,9 @@ namespace DORROLOR.business
             string str = "0";
             try
             {
-                str = Convert.ToString(num.ToString("F2", CultureInfo.InvariantCulture)).Replace(",",".");
+                str = num.ToString("F2", CultureInfo.InvariantCulture).Replace(",",".");
             }
-            catch (Exception e)
+            catch (Exception)
             {
             }
             return str;

@@ -195,9 +195,7 @@ namespace DORROLOR.business
         }
         public static String sha1(String data)
         {
-            System.Text.EncodingProvider ppp;
-            ppp = System.Text.CodePagesEncodingProvider.Instance;
-            System.Text.Encoding.RegisterProvider(ppp);
+            System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
 
             var provider = new SHA1CryptoServiceProvider();
             var encoding = System.Text.Encoding.GetEncoding("ISO-8859-9");
@@ -215,9 +213,7 @@ namespace DORROLOR.business
         {
             SHA512 shaM = new SHA512Managed();
 
-            String salted_data = data;
-
-            var bytes_data = System.Text.Encoding.UTF8.GetBytes(salted_data);
+            var bytes_data = System.Text.Encoding.UTF8.GetBytes(data);
 
             var hash = shaM.ComputeHash(bytes_data);
 

@@ -29,8 +29,6 @@ namespace DORROLOR.ctrl
 
         public static model.user login_terminal(string username, string pwd)
         {
-            Dictionary<string, string> parameters = new Dictionary<string, string>();
-
             #region KULLANICILAR
             List<Dictionary<string, object>> res_KULLANICILAR = dbc_sql.query("select * From [LANRERO_KULLANICILAR] WHERE KULLANICI_ADI = '" + sql_text(username) + "' AND SIFRESI = '" + sql_text(pwd) + "' AND DURUMU = 1");
 
@@ -41,9 +39,8 @@ namespace DORROLOR.ctrl
             else
             {
                 KULLANICI KULLANICI = new KULLANICI(res_KULLANICILAR.First());
-                int FIRMA_ID = KULLANICI.ID;
 
-                Dictionary<string, object> res_FIRMALAR = dbc_sql.query(string.Format("select * From LANRERO_KULLANICILAR AS K INNER JOIN LANRERO_FIRMALAR AS F ON F.ID = FIRMA_ID WHERE K.ID = '{0}'", FIRMA_ID)).FirstOrDefault();
+                Dictionary<string, object> res_FIRMALAR = dbc_sql.query(string.Format("select * From LANRERO_KULLANICILAR AS K INNER JOIN LANRERO_FIRMALAR AS F ON F.ID = FIRMA_ID WHERE K.ID = '{0}'", KULLANICI.ID)).FirstOrDefault();
 
                 var ambar = data._AMBARLAR.get_(KULLANICI.DEPO_ID);
                 string stok_depo = ambar.ACIKLAMASI;
@@ -57,8 +54,6 @@ namespace DORROLOR.ctrl
         }
         public static model.user login(string username, string pwd, int type)
         {
-            Dictionary<string, string> parameters = new Dictionary<string, string>();
-
             #region KULLANICILAR
 
             List<Dictionary<string, object>> res_KULLANICILAR = dbc_sql.query("select * From [LANRERO_KULLANICILAR] WHERE KULLANICI_ADI = '" + sql_text(username) + "' AND SIFRESI = '" + sql_text(pwd) + "' AND DURUMU = 1");
@@ -77,9 +72,8 @@ namespace DORROLOR.ctrl
             }
 
             KULLANICI KULLANICI = new KULLANICI(res_KULLANICILAR.First());
-            int FIRMA_ID = KULLANICI.ID;
 
-            Dictionary<string, object> res_FIRMALAR = dbc_sql.query(string.Format("select * From LANRERO_KULLANICILAR AS K INNER JOIN LANRERO_FIRMALAR AS F ON F.ID = FIRMA_ID WHERE K.ID = '{0}'", FIRMA_ID)).FirstOrDefault();
+            Dictionary<string, object> res_FIRMALAR = dbc_sql.query(string.Format("select * From LANRERO_KULLANICILAR AS K INNER JOIN LANRERO_FIRMALAR AS F ON F.ID = FIRMA_ID WHERE K.ID = '{0}'", KULLANICI.ID)).FirstOrDefault();
 
             var ambar = data._AMBARLAR.get_(KULLANICI.DEPO_ID);
             string stok_depo = ambar.ACIKLAMASI;
@@ -92,8 +86,6 @@ namespace DORROLOR.ctrl
         }
         public static string forget(string email)
         {
-            Dictionary<string, string> parameters = new Dictionary<string, string>();
-
             #region KULLANICILAR
             List<Dictionary<string, object>> res_KULLANICILAR = dbc_sql.query("select * From [LANRERO_KULLANICILAR] WHERE MAIL_ADRESI = '" + sql_text(email) + "' AND DURUMU = 1");
 
@@ -115,8 +107,6 @@ namespace DORROLOR.ctrl
 
         public static bool reset(string email, string password, string code)
         {
-            Dictionary<string, string> parameters = new Dictionary<string, string>();
-
             #region KULLANICILAR
             List<Dictionary<string, object>> res_KULLANICILAR = dbc_sql.query("select * From [LANRERO_KULLANICILAR] WHERE MAIL_ADRESI = '" + sql_text(email) + "' AND DURUMU = 1");
 
@@ -155,8 +145,6 @@ namespace DORROLOR.ctrl
 
         public static KULLANICI get_(int ID)
         {
-            Dictionary<string, string> parameters = new Dictionary<string, string>();
-
             #region KULLANICILAR
             List<Dictionary<string, object>> res_KULLANICILAR = dbc_sql.query(string.Format("select * From [LANRERO_KULLANICILAR] WHERE ID = '{0}'", ID));
 
@@ -175,8 +163,6 @@ namespace DORROLOR.ctrl
 
         public static List<user> get_terminal(int company_id)
         {
-            Dictionary<string, string> parameters = new Dictionary<string, string>();
-
             #region KULLANICILAR
             List<Dictionary<string, object>> res = dbc_sql.query(string.Format(@"
                 select KUL.*, AM.ACIKLAMASI AS DEPO 

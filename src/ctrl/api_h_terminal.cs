@@ -237,7 +237,6 @@ namespace DORROLOR.ctrl
         public ActionResult tasks(FIRMA _FIRMA, request_basic req_basic, DateTime dt_from, DateTime dt_to)
         {
             List<SAYIM_TASK> _SAYIM_TASK = _SAYIM.get(_FIRMA.KODU, req_basic.user_code, dt_from, dt_to);
-            string str = JsonConvert.SerializeObject(_SAYIM_TASK);
             return Json(new msg(true, "", JsonConvert.SerializeObject(_SAYIM_TASK)));
         }
         public ActionResult scan_address(Dictionary<string, string> parameters, request_basic req_basic, FIRMA _FIRMA)
@@ -303,7 +302,7 @@ namespace DORROLOR.ctrl
                 if (!required)
                 {
                     MALZEME_DTO _MALZEME_ = _MALZEME.get_(_FIRMA.KODU, ITEM_ID, (int)BIRIM_ID);
-                    _SERILOT_VIEW = (new SERILOT_VIEW(-1d, kodu, _MALZEME_.BIRIM, _MALZEME_.BIRIM_ID, _MALZEME_.CARPAN1, _MALZEME_.CARPAN2));
+                    _SERILOT_VIEW = new SERILOT_VIEW(-1d, kodu, _MALZEME_.BIRIM, _MALZEME_.BIRIM_ID, _MALZEME_.CARPAN1, _MALZEME_.CARPAN2);
 
                     return Json(new msg(true, "", JsonConvert.SerializeObject(_SERILOT_VIEW)));
                 }
@@ -446,7 +445,7 @@ namespace DORROLOR.ctrl
                     else
                     {
                         _SERILOT_VIEW.is_party = true;
-                        MALZEME_DTO _MALZEME_ = _MALZEME.get_(_FIRMA.KODU, _SERILOT_VIEW.ITEM_ID, (int)_SERILOT_VIEW.BIRIM_ID);
+                        MALZEME_DTO _MALZEME_ = _MALZEME.get_(_FIRMA.KODU, _SERILOT_VIEW.ITEM_ID, _SERILOT_VIEW.BIRIM_ID);
                         _response_scan_all = new response_scan_all(_SERILOT_VIEW, _MALZEME_);
                     }
 
@@ -538,7 +537,6 @@ namespace DORROLOR.ctrl
             string kodu = parameters["kodu"];
 
             int? BASLIK_ID = parameters.ContainsKey("BASLIK_ID") && convert._to_int(parameters["BASLIK_ID"]) != 0 ? convert._to_int_(parameters["BASLIK_ID"]) : null;
-            int? ADRES_ID = parameters.ContainsKey("ADRES_ID") && convert._to_int(parameters["ADRES_ID"]) != 0 ? convert._to_int_(parameters["ADRES_ID"]) : null;
             int ITEM_ID = parameters.ContainsKey("ITEM_ID") ? convert._to_int(parameters["ITEM_ID"]) : 0;
 
             KULLANICI _KULLANICI = _KULLANICILAR.get_(req_basic.user_code);
@@ -564,7 +562,7 @@ namespace DORROLOR.ctrl
             catch (Exception ex)
             {
                 Console.WriteLine(ex);
-                return Json(new msg(false, _languages.val(this.Request.Headers["lang"], "Invalid barcode number"))); ;
+                return Json(new msg(false, _languages.val(this.Request.Headers["lang"], "Invalid barcode number")));
             }
 
             SERILOT_VIEW _SERILOT_VIEW_ = _SERILOT.get__view_ayirma(_FIRMA.KODU, ITEM_ID, depo_id, kodu, true);

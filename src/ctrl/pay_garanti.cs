@@ -78,7 +78,7 @@ namespace DORROLOR.ctrl
             string cardexpiredateyear = "27";
             string cardcvv2 = "515";
             string lang = "en";
-            int amount = (100);
+            int amount = 100;
             
             string order_id = Guid.NewGuid().ToString().Replace("-", "");
             Console.WriteLine("order_id: " + order_id);
@@ -157,15 +157,9 @@ namespace DORROLOR.ctrl
                 }
                 
                 HttpContent content = new FormUrlEncodedContent(formVals);
-                string postData = content.ReadAsStringAsync().Result;
-            
 
-
-                string result = "";
-                result = httpClient.PostAsync(pay_garanti_url, content).Result.Content.ReadAsStringAsync().Result;
-                msg Return = new msg(true, order_id, result, "200", 0);
-
-                return Return;
+                string result = httpClient.PostAsync(pay_garanti_url, content).Result.Content.ReadAsStringAsync().Result;
+                return new msg(true, order_id, result, "200", 0);
             }
             catch (Exception _ex)
             {
@@ -181,8 +175,6 @@ namespace DORROLOR.ctrl
         public ActionResult pay_result() {
             string body = string.Empty;
 
-            bool success = false;
-
             string lang = "tr";
 
             Dictionary<string, string> r = new Dictionary<string, string>();
@@ -190,16 +182,12 @@ namespace DORROLOR.ctrl
             try {
                 using (var ms = new StreamReader(HttpContext.Request.Body, Encoding.UTF8, true, 1024, true))
                 {
-                    string body1 = ms.ReadToEnd();
-                    byte[] bytes = System.Text.Encoding.Default.GetBytes(body1);
-                    body1 = Encoding.UTF8.GetString(bytes);
-                    body = body1;
+                    body = ms.ReadToEnd();
                 }
                 if (string.IsNullOrEmpty(body))
                 {
                     return Content(data._languages.val(lang,"Bank System Error")); // Banka Sistem Hatası
                 }
-                success = convert._to_bool(HttpContext.Request.Query["success"]);
                 lang = HttpContext.Request.Query["lang"].ToString();
                 r = stringify.from_form_data(body);
             } catch (Exception ex) { Console.WriteLine(ex); }
@@ -308,8 +296,7 @@ namespace DORROLOR.ctrl
                 HttpContent content = new StringContent(body);
 
 
-                string result = "";
-                result = httpClient.PostAsync(pay_garanti_url_prov, content).Result.Content.ReadAsStringAsync().Result;
+                string result = httpClient.PostAsync(pay_garanti_url_prov, content).Result.Content.ReadAsStringAsync().Result;
                 
                 var r = stringify.xml_to_dictionary(result);
                 if (r["ReasonCode"] == "00")

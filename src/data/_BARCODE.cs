@@ -342,7 +342,6 @@ namespace DORROLOR.data
 
             var reader = crud.First();
 
-            string BIRIM_ID = reader["BIRIM_ID"].ToString();
             reader.Add("MIKTAR_DEPO", convert._to_string(_MALZEME.get_QTY(firma_kod, convert._to_int(reader["ITEM_ID"]), AMBAR_ID, null)));
             if (ADRES_ID != null)
             {

@@ -178,7 +178,7 @@ namespace DORROLOR.data
 
             for (int i = 0; i < items.Count(); i++)
             {
-                string LOT_NO = String.IsNullOrEmpty(items[i].lot_no) ? items[i].lot_no : items[i].lot_no;
+                string LOT_NO = items[i].lot_no;
                 if (String.IsNullOrEmpty(LOT_NO))
                 {
                     continue;
@@ -220,7 +220,7 @@ namespace DORROLOR.data
                 int BIRIM_ID = items[i].unit_id;
                 double CARPAN1 = items[i].factor_1;
                 double CARPAN2 = items[i].factor_2;
-                string LOT_NO = String.IsNullOrEmpty(items[i].lot_no) ? items[i].lot_no : items[i].lot_no;
+                string LOT_NO = items[i].lot_no;
                 int? ADRES_ID = null;
 
                 double amount = MIKTAR * (CARPAN1 * CARPAN2);
@@ -383,10 +383,9 @@ namespace DORROLOR.data
                 return _msg;
             }
 
-            var row_exp = FSATIRs;
-            for (int i = 0; i < row_exp.Length; i++)
+            for (int i = 0; i < FSATIRs.Length; i++)
             {
-                FSATIR_CLIENT row = row_exp[i];
+                FSATIR_CLIENT row = FSATIRs[i];
                 var FSATIR = FSATIRs_db.FirstOrDefault(x => row.ITEM_ID == x.ITEM_ID && row.BIRIM_ID == x.BIRIM_ID);
                 if (FSATIR == null)
                 {
@@ -489,7 +488,7 @@ namespace DORROLOR.data
             int AMBAR_ID2 = AMBAR_ID;
             string MUSTERI_SIPARIS_NO = _SIPARIS_B.MUSTERI_SIPARIS_NO;
             string TESLIM_TARIHI = TARIH;
-            try { TESLIM_TARIHI = _SIPARIS_B.TESLIM_TARIHI.ToString(dt_format); } catch (Exception ex) { }
+            try { TESLIM_TARIHI = _SIPARIS_B.TESLIM_TARIHI.ToString(dt_format); } catch (Exception) { }
 
             var q_out = dbc_sql.query($@"
                             INSERT INTO LANRERO_{firma_kod}_FBASLIK 
@@ -567,7 +566,7 @@ namespace DORROLOR.data
             int AMBAR_ID2 = AMBAR_ID;
             string MUSTERI_SIPARIS_NO = _SIPARIS_B.MUSTERI_SIPARIS_NO;
             string TESLIM_TARIHI = TARIH;
-            try { TESLIM_TARIHI = _SIPARIS_B.TESLIM_TARIHI.ToString(dt_format); } catch (Exception ex) { }
+            try { TESLIM_TARIHI = _SIPARIS_B.TESLIM_TARIHI.ToString(dt_format); } catch (Exception) { }
 
             var q_out = dbc_sql.query($@"
                             INSERT INTO LANRERO_{firma_kod}_FBASLIK 
@@ -694,9 +693,7 @@ namespace DORROLOR.data
             long SAAT = stringify.dt_to_saat(DateTime.Now);
             string TESLIM_TARIHI = TARIH;
 
-            List<Dictionary<string, object>> q_out = null;
-
-            q_out = dbc_sql.query($@"
+            var q_out = dbc_sql.query($@"
                         INSERT INTO LANRERO_{firma_kod}_FBASLIK 
                             (FIS_NO, BELGE_NO, ACIKLAMASI, TARIH, TESLIM_TARIHI, SAAT, AMBAR_ID1, AMBAR_ID2, TUR, TERMINAL_ALINDI, GONDERI_ZAMANI, GONDEREN_PERSONEL_ID, TERMINAL_GONDERILDI)
                         VALUES
@@ -738,11 +735,7 @@ namespace DORROLOR.data
         {
             msg _msg = new msg();
 
-            string TARIH = DateTime.Now.ToString(dt_format);
-            long SAAT = stringify.dt_to_saat(DateTime.Now);
-            string TESLIM_TARIHI = TARIH;
-
-            var q_out = dbc_sql.query($@"UPDATE LANRERO_{firma_kod}_FBASLIK SET TERMINAL_ALINDI = 1, ALINMA_ZAMANI = GETDATE(), TESLIM_ALACAK_PERSONEL_ID = {KULLANICI_ID} WHERE ID = {FBASLIK_ID}");
+            dbc_sql.query($@"UPDATE LANRERO_{firma_kod}_FBASLIK SET TERMINAL_ALINDI = 1, ALINMA_ZAMANI = GETDATE(), TESLIM_ALACAK_PERSONEL_ID = {KULLANICI_ID} WHERE ID = {FBASLIK_ID}");
 
             int lot_inserted = set_transfer_items_v2(firma_kod, KULLANICI_ID, items, FBASLIK_ID, AMBAR_ID, 52);
 
@@ -828,7 +821,6 @@ namespace DORROLOR.data
             int SIRA_NO = 1;
             int lot_inserted = 0;
             int TURU = SATINALMA ? 3 : 7;
-            string PLU_STAT = SATINALMA ? "0" : "1";
 
             int FSATIR_ID = 0;
             for (int i = 0; i < _F_CLIENT.FSATIRs.Length; i++)
@@ -842,7 +834,6 @@ namespace DORROLOR.data
                 double CARPAN1 = c != null ? c.CARPAN1 : 1;
                 double CARPAN2 = c != null ? c.CARPAN2 : 1;
 
-                string serikod = _F_CLIENT.FSATIRs[i].scanned_code;
                 string LOT_NO = _F_CLIENT.FSATIRs[i].LOT_NO;
 
                 SIPARIS_S _SIPARIS_S = _SIPARIS_Ss.Where(x => x.ITEM_ID == ITEM_ID && x.BIRIM_ID == BIRIM_ID).FirstOrDefault();
@@ -853,22 +844,17 @@ namespace DORROLOR.data
                 if (_SIPARIS_S != null)
                 {
                     int SIPARIS_SATIR_ID = _SIPARIS_S.ID;
-                    double fs_miktar = _SIPARIS_S.MIKTAR;
                     double t_miktar = _F_CLIENT.FSATIRs[i].MIKTAR;
                     double sipcarpan1 = _SIPARIS_S.CARPAN1;
                     double sipcarpan2 = _SIPARIS_S.CARPAN2;
-                    double gcpcarpan1 = CARPAN1;
-                    double gcpcarpan2 = CARPAN2;
                     double sipmiktarvbirim = (sipcarpan1 * sipcarpan2);
-                    double gcpmiktarvbirim = (gcpcarpan1 * gcpcarpan2);
+                    double gcpmiktarvbirim = (CARPAN1 * CARPAN2);
                     if ((sipmiktarvbirim != 0))
                     {
                         double tt_miktar = (t_miktar * gcpmiktarvbirim);
                         t_miktar = (tt_miktar / sipmiktarvbirim);
                     }
                     BIRIM_ID = _SIPARIS_S.BIRIM_ID;
-
-                    string GUI_ID = Guid.NewGuid().ToString();
 
                     string TESLIM_TARIHI = DateTime.Now.ToString(dt_format);
 
@@ -947,7 +933,6 @@ namespace DORROLOR.data
             int SIRA_NO = 1;
             int lot_inserted = 0;
             int TURU = SATINALMA ? 3 : 7;
-            string PLU_STAT = SATINALMA ? "0" : "1";
 
             int FSATIR_ID = 0;
             for (int i = 0; i < _waybill.items.Count(); i++)
@@ -961,7 +946,6 @@ namespace DORROLOR.data
                 double CARPAN1 = c != null ? c.CARPAN1 : 1;
                 double CARPAN2 = c != null ? c.CARPAN2 : 1;
 
-                string serikod = _waybill.items[i].scanned_code;
                 string LOT_NO = _waybill.items[i].lot_no;
 
                 SIPARIS_S _SIPARIS_S = _SIPARIS_Ss.Where(x => x.ITEM_ID == ITEM_ID && x.BIRIM_ID == BIRIM_ID).FirstOrDefault();
@@ -972,22 +956,17 @@ namespace DORROLOR.data
                 if (_SIPARIS_S != null)
                 {
                     int SIPARIS_SATIR_ID = _SIPARIS_S.ID;
-                    double fs_miktar = _SIPARIS_S.MIKTAR;
                     double t_miktar = _waybill.items[i].amount;
                     double sipcarpan1 = _SIPARIS_S.CARPAN1;
                     double sipcarpan2 = _SIPARIS_S.CARPAN2;
-                    double gcpcarpan1 = CARPAN1;
-                    double gcpcarpan2 = CARPAN2;
                     double sipmiktarvbirim = (sipcarpan1 * sipcarpan2);
-                    double gcpmiktarvbirim = (gcpcarpan1 * gcpcarpan2);
+                    double gcpmiktarvbirim = (CARPAN1 * CARPAN2);
                     if ((sipmiktarvbirim != 0))
                     {
                         double tt_miktar = (t_miktar * gcpmiktarvbirim);
                         t_miktar = (tt_miktar / sipmiktarvbirim);
                     }
                     BIRIM_ID = _SIPARIS_S.BIRIM_ID;
-
-                    string GUI_ID = Guid.NewGuid().ToString();
 
                     string TESLIM_TARIHI = DateTime.Now.ToString(dt_format);
 
@@ -1090,9 +1069,6 @@ namespace DORROLOR.data
                 }
                 string LOT_NO = String.IsNullOrEmpty(items[i].lot_no) ? items[i].lot : items[i].lot_no;
                 double t_miktar = items[i].amount;
-                double gcpcarpan1 = CARPAN1;
-                double gcpcarpan2 = CARPAN2;
-                string GUI_ID = Guid.NewGuid().ToString();
                 string TESLIM_TARIHI = DateTime.Now.ToString(dt_format);
                 string LOT = _MALZEME_ROW.SERI_LOT ? "1" : "0";
                 FSATIR_ID = convert._to_int(dbc_sql.query($@"
@@ -1143,9 +1119,6 @@ namespace DORROLOR.data
                 double t_miktar = items[i].amount;
                 int? SIPARIS_BASLIK_ID = items[i].task_id;
                 int? SIPARIS_SATIR_ID = items[i].task_item_id;
-                double gcpcarpan1 = CARPAN1;
-                double gcpcarpan2 = CARPAN2;
-                string GUI_ID = Guid.NewGuid().ToString();
                 string TESLIM_TARIHI = DateTime.Now.ToString(dt_format);
                 string LOT = string.IsNullOrEmpty(LOT_NO) ? "0" : "1";
                 FSATIR_ID = convert._to_int(dbc_sql.query($@"
@@ -1192,9 +1165,6 @@ namespace DORROLOR.data
                 double CARPAN2 = c != null ? c.CARPAN2 : 1;
                 string LOT_NO = items[i].lot_no;
                 double t_miktar = items[i].amount;
-                double gcpcarpan1 = CARPAN1;
-                double gcpcarpan2 = CARPAN2;
-                string GUI_ID = Guid.NewGuid().ToString();
                 string TESLIM_TARIHI = DateTime.Now.ToString(dt_format);
                 string LOT = string.IsNullOrEmpty(LOT_NO) ? "0" : "1";
                 FSATIR_ID = convert._to_int(dbc_sql.query($@"
@@ -1348,7 +1318,6 @@ namespace DORROLOR.data
                 {
                     SIPARIS_SATIR_ID = _F_CLIENT.FSATIRs_t[i].SIPARIS_SATIR_ID;
                 }
-                string GUI_ID = Guid.NewGuid().ToString();
 
                 int FSATIR_ID_OUT = 0;
                 int FSATIR_ID_IN = 0;
@@ -1518,7 +1487,6 @@ namespace DORROLOR.data
                 double CARPAN1 = c != null ? c.CARPAN1 : 1;
                 double CARPAN2 = c != null ? c.CARPAN2 : 1;
                 double MIKTAR = _F_CLIENT.FSATIRs[i].MIKTAR;
-                string GUI_ID = Guid.NewGuid().ToString();
                 string TARIH = DateTime.Now.ToString(dt_format);
                 string LOT_NO = _F_CLIENT.FSATIRs[i].LOT_NO;
                 string SKT = _F_CLIENT.FSATIRs[i].SKT;
@@ -1616,10 +1584,7 @@ namespace DORROLOR.data
                     LOT = "0";
                 }
                 double t_miktar = FSATIRs_t[i].YM;
-                string GUI_ID = Guid.NewGuid().ToString();
-
-                int FSATIR_ID = 0;
-                FSATIR_ID = convert._to_int(dbc_sql.query($@"INSERT INTO LANRERO_{firma_kod}_FSATIR 
+                int FSATIR_ID = convert._to_int(dbc_sql.query($@"INSERT INTO LANRERO_{firma_kod}_FSATIR 
                             (BASLIK_ID, TURU, ITEM_ID, BIRIM_ID, MIKTAR, YUKLENEN_MIKTAR, BIRIM_FIYAT, INDIRIM_TURU, INDIRIM, KDV_ORAN, KDV_TUTAR, TUTAR, MUSTERI_STOK_KODU, TESLIM_TARIHI, AMBAR_ID, SERI_LOT, LOT_NO, SATIR_NO, REZERV_TARIHI, CARPAN1, CARPAN2, GUI_ID) 
                             VALUES ('{FBASLIK_ID}', {6}, '{ITEM_ID}', '{BIRIM_ID}', {convert._to_string(t_miktar)}, 0, 0, 0, 0, 0, 0, 0, '', '{TARIH}', '{AMBAR_ID}', '{LOT}', '{sql_text(LOT_NO)}', '{++SATIR_NO}', '{TARIH}', '{convert._to_string(CARPAN1)}', '{convert._to_string(CARPAN2)}', '{Guid.NewGuid().ToString()}') 
                             SELECT SCOPE_IDENTITY();
@@ -1642,10 +1607,6 @@ namespace DORROLOR.data
 
         public static List<movement_app> get(string firma_kod, int type, out int n, int skip, int take, DateTime dt_from, DateTime dt_to)
         {
-            DateTime TARIH_BASLA = DateTime.Now;
-            TARIH_BASLA = TARIH_BASLA.AddDays(-30);
-            string TARIH_BASLA_S = TARIH_BASLA.ToString(dt_format);
-
             string q2 = $@"
                     SELECT AM.ACIKLAMASI AS depot, MAL.ACIKLAMASI AS product, MB.KODU AS unit, FS.MIKTAR AS amount, FS.LOT_NO AS lot_no, '' AS address
                     FROM LANRERO_{firma_kod}_FSATIR AS FS
@@ -1666,8 +1627,7 @@ namespace DORROLOR.data
 
             n = convert._to_int(dbc_sql.query(q4).First().Values.First());
 
-            List<movement_app> _movement_apps = new List<movement_app>();
-            _movement_apps = q1.Select(x => new movement_app(x)).ToList();
+            List<movement_app> _movement_apps = q1.Select(x => new movement_app(x)).ToList();
             return _movement_apps;
         }
 
@@ -1675,11 +1635,6 @@ namespace DORROLOR.data
         {
             KULLANICI _KULLANICI = _KULLANICILAR.get_(user_id);
             int depo_id = _KULLANICI.DEPO_ID;
-
-            DateTime TARIH_BASLA = DateTime.Now;
-            TARIH_BASLA = TARIH_BASLA.AddDays(-30);
-
-            string TARIH_BASLA_S = TARIH_BASLA.ToString(dt_format);
 
             string q2 = $@"
                     SELECT AM.ACIKLAMASI AS AMBAR, COUNT(FS.ID) AS items_count, FB.ID, FB.FIS_NO, FB.AMBAR_ID2 AS AMBAR_ID, FB.TARIH, FB.SAAT
@@ -1692,17 +1647,11 @@ namespace DORROLOR.data
 
             List<Dictionary<string, object>> q1 = dbc_sql.query(q2);
 
-            List<FBASLIK_DTO> _FBASLIK_DTOs = new List<FBASLIK_DTO>();
-            _FBASLIK_DTOs = q1.Select(x => new FBASLIK_DTO(x.ToDictionary(a => a.Key, b => b.Value.ToString()))).ToList();
+            List<FBASLIK_DTO> _FBASLIK_DTOs = q1.Select(x => new FBASLIK_DTO(x.ToDictionary(a => a.Key, b => b.Value.ToString()))).ToList();
             return _FBASLIK_DTOs;
         }
         public static List<FBASLIK_DTO> get_orders(string firma_kod, int SIPARIS_BASLIK_ID)
         {
-            DateTime TARIH_BASLA = DateTime.Now;
-            TARIH_BASLA = TARIH_BASLA.AddDays(-30);
-
-            string TARIH_BASLA_S = TARIH_BASLA.ToString(dt_format);
-
             string q2 = $@"
                     SELECT AM.ACIKLAMASI AS AMBAR, COUNT(FS.ID) AS items_count, FB.ID, FB.FIS_NO, FB.AMBAR_ID2 AS AMBAR_ID, FB.TARIH, FB.SAAT
                     FROM LANRERO_{firma_kod}_FBASLIK AS FB
@@ -1713,8 +1662,7 @@ namespace DORROLOR.data
 
             List<Dictionary<string, object>> q1 = dbc_sql.query(q2);
 
-            List<FBASLIK_DTO> _FBASLIK_DTOs = new List<FBASLIK_DTO>();
-            _FBASLIK_DTOs = q1.Select(x => new FBASLIK_DTO(x.ToDictionary(a => a.Key, b => b.Value.ToString()))).ToList();
+            List<FBASLIK_DTO> _FBASLIK_DTOs = q1.Select(x => new FBASLIK_DTO(x.ToDictionary(a => a.Key, b => b.Value.ToString()))).ToList();
             return _FBASLIK_DTOs;
         }
         public static Dictionary<string, object> get_detail(string firma_kod, int BASLIK_ID)
@@ -1778,11 +1726,6 @@ namespace DORROLOR.data
 
         public static FBASLIK get__org(string firma_kod, int BASLIK_ID)
         {
-            DateTime TARIH_BASLA = DateTime.Now;
-            TARIH_BASLA = TARIH_BASLA.AddDays(-30);
-
-            string TARIH_BASLA_S = TARIH_BASLA.ToString(dt_format);
-
             List<Dictionary<string, object>> q2 = dbc_sql.query($@"
                     SELECT *
                     FROM LANRERO_{firma_kod}_FBASLIK
@@ -1799,11 +1742,6 @@ namespace DORROLOR.data
 
         public static FBASLIK_DTO get_(string firma_kod, int BASLIK_ID)
         {
-            DateTime TARIH_BASLA = DateTime.Now;
-            TARIH_BASLA = TARIH_BASLA.AddDays(-30);
-
-            string TARIH_BASLA_S = TARIH_BASLA.ToString(dt_format);
-
             List<Dictionary<string, object>> q2 = dbc_sql.query($@"
                     SELECT AM.ACIKLAMASI AS AMBAR, COUNT(FS.ID) AS items_count, FB.ID, FB.FIS_NO, FB.AMBAR_ID2 AS AMBAR_ID, FB.TARIH, FB.SAAT
                     FROM LANRERO_{firma_kod}_FBASLIK AS FB
@@ -1830,8 +1768,7 @@ namespace DORROLOR.data
             if (q_out.FirstOrDefault() == null) { return 0; }
             if (q_out.FirstOrDefault().Values.Count == 0) { return 0; }
             if (q_out.FirstOrDefault().Values.FirstOrDefault() == null) { return 0; }
-            int c = convert._to_int(q_out.FirstOrDefault().Values.First());
-            return c;
+            return convert._to_int(q_out.FirstOrDefault().Values.First());
         }
 
         public static FSATIR get_(string firma_kod, int FBASLIK_ID, int SIPARIS_SATIR_ID)

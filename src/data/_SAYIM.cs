@@ -136,7 +136,6 @@ namespace DORROLOR.data
             }
 
             MALZEME _MALZEME = data._MALZEME.get_(firma_kod, barkod.ITEM_ID);
-            SAYIM_S _SAYIM_S = SAYIM_S_GET(firma_kod, _SAYIM_CLIENT.BASLIK_ID, barkod.BIRIM_ID, _SAYIM_CLIENT.ADRES_ID, KULLANICI_ID);
 
             string guid = Guid.NewGuid().ToString();
 

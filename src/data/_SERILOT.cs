@@ -364,11 +364,10 @@ namespace DORROLOR.data
         public static double get_amount(string firma_kod, string LOT_NO, int ITEM_ID, int BIRIM_ID, int AMBAR_ID)
         {
             check_firma_kod(firma_kod);
-            Dictionary<string, object> d = new Dictionary<string, object>();
             string LOT_NO_ = LOT_NO.TrimStart('0');
             bool check_party_exp_date = _GENEL_PARAMETERLER.get_check_party_exp_date() == 1;
             string skt_sql = check_party_exp_date ? "GROUP BY SKT" : "";
-            d = dbc_sql.query(string.Format(@"SELECT SUM(MİKTAR) AS MIKTAR FROM LotListesi{0}
+            Dictionary<string, object> d = dbc_sql.query(string.Format(@"SELECT SUM(MİKTAR) AS MIKTAR FROM LotListesi{0}
                                     WHERE (LOT_NO = '{1}' OR LOT_NO = '{2}') AND ITEM_ID = '{3}'
                                      AND [SATIR BİRİM ID] = '{4}' AND AMBAR_ID = '{5}'
                                     {6}
@@ -390,9 +389,8 @@ namespace DORROLOR.data
             {
                 return "";
             }
-            Dictionary<string, object> d = new Dictionary<string, object>();
             string LOT_NO_ = LOT_NO.TrimStart('0');
-            d = dbc_sql.query(string.Format(@"SELECT SKT AS SKT FROM LotListesi{0}
+            Dictionary<string, object> d = dbc_sql.query(string.Format(@"SELECT SKT AS SKT FROM LotListesi{0}
                                     WHERE (LOT_NO = '{1}' OR LOT_NO = '{2}') AND ITEM_ID = '{3}' 
                                     AND [SATIR BİRİM ID] = '{4}' AND AMBAR_ID = '{5}'
                                     ORDER BY SKT DESC", firma_kod, sql_str(LOT_NO), sql_str(LOT_NO_), ITEM_ID, BIRIM_ID, AMBAR_ID)).FirstOrDefault();
@@ -413,9 +411,8 @@ namespace DORROLOR.data
             check_firma_kod(firma_kod);
             bool check_party_exp_date = _GENEL_PARAMETERLER.get_check_party_exp_date() == 1;
             string skt_sql = check_party_exp_date ? "GROUP BY SKT" : "";
-            Dictionary<string, object> d = new Dictionary<string, object>();
             string LOT_NO_ = LOT_NO.TrimStart('0');
-            d = dbc_sql.query(string.Format(@"SELECT SUM([ANA MİKTAR]) AS MIKTAR FROM LotListesi{0}
+            Dictionary<string, object> d = dbc_sql.query(string.Format(@"SELECT SUM([ANA MİKTAR]) AS MIKTAR FROM LotListesi{0}
                                     WHERE (LOT_NO = '{1}' OR LOT_NO = '{2}') AND ITEM_ID = '{3}' AND AMBAR_ID = '{4}'
                                     {5}
                                     ORDER BY MIKTAR DESC", firma_kod, sql_str(LOT_NO), sql_str(LOT_NO_), ITEM_ID, AMBAR_ID, skt_sql)).FirstOrDefault();
@@ -426,10 +423,8 @@ namespace DORROLOR.data
         public static double get_amount(string firma_kod, string LOT_NO)
         {
             check_firma_kod(firma_kod);
-            bool check_party_exp_date = _GENEL_PARAMETERLER.get_check_party_exp_date() == 1;
-            Dictionary<string, object> d = new Dictionary<string, object>();
             string LOT_NO_ = LOT_NO.TrimStart('0');
-            d = dbc_sql.query(@"SELECT SUM([ANA MİKTAR]) AS MIKTAR FROM LotListesi" + firma_kod + @"
+            Dictionary<string, object> d = dbc_sql.query(@"SELECT SUM([ANA MİKTAR]) AS MIKTAR FROM LotListesi" + firma_kod + @"
                                     WHERE (LOT_NO = '" + sql_str(LOT_NO) + @"' OR LOT_NO = '" + sql_str(LOT_NO_) + @"')
                                     ORDER BY MIKTAR DESC").FirstOrDefault();
             if (d == null || d.Count() == 0) { return -1; }
@@ -446,8 +441,7 @@ namespace DORROLOR.data
         public static SERILOT_SAYIMI get_sayim_(string firma_kod, string LOT_NO, int SAYIM_SATIR_ID)
         {
             check_firma_kod(firma_kod);
-            Dictionary<string, object> d = new Dictionary<string, object>();
-            d = dbc_sql.query(string.Format(@"SELECT * FROM LANRERO_{0}_SERILOT_SAYIMI
+            Dictionary<string, object> d = dbc_sql.query(string.Format(@"SELECT * FROM LANRERO_{0}_SERILOT_SAYIMI
                 WHERE LOT_NO = '{1}' AND SAYIM_SATIR_ID = {2}", firma_kod, sql_str(LOT_NO), SAYIM_SATIR_ID)).FirstOrDefault();
             if (d == null) { return null; }
             return new SERILOT_SAYIMI(d);
@@ -467,7 +461,6 @@ namespace DORROLOR.data
         {
             check_firma_kod(firma_kod);
             SERILOT_SAYIMI serilot_sayim = get_sayim_(firma_kod, LOT_NO, SAYIM_SATIR_ID);
-            string MIKTAR_ = convert._to_string(MIKTAR);
             inserted = false;
             if (serilot_sayim == null)
             {

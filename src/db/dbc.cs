@@ -35,10 +35,9 @@ namespace DORROLOR.db
                 }
 
                 _cmd.Connection = cnn;
-                SqlDataReader ___r = _cmd.ExecuteReader();
                 // The reader is returned open; the caller must close it before the shared
                 // connection can run another command.
-                return ___r;
+                return _cmd.ExecuteReader();
             }
             catch (Exception e)
             {
@@ -63,8 +62,7 @@ namespace DORROLOR.db
             }
 
             _cmd.Connection = cnn;
-            int c = _cmd.ExecuteNonQuery();
-            return c;
+            return _cmd.ExecuteNonQuery();
         }
 
     }

@@ -27,7 +27,7 @@ namespace DORROLOR.model
         public SAYIM_CLIENT(Dictionary<string, string> d)
         {
             this.BASLIK_ID = convert._to_int(d["BASLIK_ID"]);
-            this.ADRES_ID = ((d.ContainsKey("ADRES_ID")) ? convert._to_int_(d["ADRES_ID"]) : (int?)null);
+            this.ADRES_ID = ((d.ContainsKey("ADRES_ID")) ? convert._to_int_(d["ADRES_ID"]) : null);
             this.SAYILAN_M = convert._to_double(d["SAYILAN_M"]);
             this.kodu = d["kodu"].ToString();
             // A missing LOT_NO becomes empty text, and SKT keeps its empty default because this

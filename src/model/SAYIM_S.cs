@@ -37,7 +37,7 @@ namespace DORROLOR.model
             this.KULLANICI_ID = convert._to_int(d["KULLANICI_ID"]);
             // A missing ADRES_ID column gives null; a present column goes through _to_int_, which
             // yields an int?.
-            this.ADRES_ID = ((d.ContainsKey("ADRES_ID")) ? convert._to_int_(d["ADRES_ID"]) : (int ?) null);
+            this.ADRES_ID = ((d.ContainsKey("ADRES_ID")) ? convert._to_int_(d["ADRES_ID"]) : null);
             this.SAYILAN_M = convert._to_double(d["SAYILAN_M"]);
         }
     }

@@ -157,7 +157,7 @@ namespace DORROLOR.model
             this.ITEM_ID = convert._to_int(d["ITEM_ID"]);
             this.AMBAR_ID = convert._to_int(d["AMBAR_ID"]);
             // A missing address column gives null, and a missing address text gives empty.
-            this.ADRES_ID = (d.ContainsKey("ADRES_ID")) ? convert._to_int_(d["ADRES_ID"]) : (int? )null;
+            this.ADRES_ID = (d.ContainsKey("ADRES_ID")) ? convert._to_int_(d["ADRES_ID"]) : null;
             this.ADRES = d.ContainsKey("ADRES") ? d["ADRES"].ToString() : "";
             this.CARPAN1 = convert._to_double(d["CARPAN1"]);
             this.CARPAN2 = convert._to_double(d["CARPAN2"]);

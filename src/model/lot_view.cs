@@ -86,7 +86,7 @@ namespace DORROLOR.model
             factor2 = convert._to_double(d["CARPAN2"]);
             // An absent ADRES_ID gives null rather than 0, so callers can tell "no address" apart
             // from an address id.
-            address_id = d.ContainsKey("ADRES_ID") ? convert._to_int_(d["ADRES_ID"]) : (int?)null;
+            address_id = d.ContainsKey("ADRES_ID") ? convert._to_int_(d["ADRES_ID"]) : null;
             address = d.ContainsKey("ADRES") ? d["ADRES"].ToString() : "";
             // An absent SKT gives an empty string, not a formatted default date.
             exp_dt = d.ContainsKey("SKT") ? convert._to_datetime(d["SKT"]).ToString(entity.date_format) : "";

@@ -77,8 +77,8 @@ namespace DORROLOR.model
             // "zero in stock".
             this.amount_depo =  d.ContainsKey("MIKTAR_DEPO") ? convert._to_double(d["MIKTAR_DEPO"]) : -1;
             // Unlike the depot amount, missing address and lot amounts stay null.
-            this.amount_address = (d.ContainsKey("MIKTAR_ADRES") ? convert._to_double(d["MIKTAR_ADRES"]) : (double?)null);
-            this.amount_lot = (d.ContainsKey("MIKTAR_LOT") ? convert._to_double(d["MIKTAR_LOT"]) : (double?)null);
+            this.amount_address = (d.ContainsKey("MIKTAR_ADRES") ? convert._to_double(d["MIKTAR_ADRES"]) : null);
+            this.amount_lot = (d.ContainsKey("MIKTAR_LOT") ? convert._to_double(d["MIKTAR_LOT"]) : null);
 
             // Only a SERI_LOT value of exactly 1 marks the product as lot-tracked.
             this.has_party = convert._to_int(d["SERI_LOT"]) == 1;
