@@ -125,7 +125,7 @@ namespace DORROLOR.ctrl
 
             string enc_password = password;
 
-            if (KULLANICI.TURU != 1)
+            if (KULLANICI.TURU != (int)entity.enum_users_type.terminal)
             {
                 enc_password = MyCrypto.Instance.SifreUygula(enc_password, "LANRERO_@");
             }

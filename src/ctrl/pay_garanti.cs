@@ -318,7 +318,7 @@ namespace DORROLOR.ctrl
                         var _msg = _CARI_ODEMELERI_V2.set(
                             pay_3d_result._FIRMA.KODU,
                             pay_3d_result.customer_id,
-                            1,
+                            (int)entity.enum_payments_type.credit_card,
                             pay_3d_result.amount,
                             new payment_info(),
                             pay_3d_result.response.customeripaddress,

@@ -137,8 +137,8 @@ namespace DORROLOR.data
             foreach (var row in FSATIRs)
             {
                 bool ikazi;
-                set(firma_kod, KULLANICI_ID, row.ADRES_ID, row.MIKTAR, row.ITEM_ID, row.BIRIM_ID, _KULLANICI.DEPO_ID, 51, 0, null, row.LOT_NO, row.SKT, null, true, out ikazi, true);
-                set(firma_kod, KULLANICI_ID, ADRES_ID2, row.MIKTAR, row.ITEM_ID, row.BIRIM_ID, _KULLANICI.DEPO_ID, 52, 0, null, row.LOT_NO, row.SKT, null, false, out ikazi, true);
+                set(firma_kod, KULLANICI_ID, row.ADRES_ID, row.MIKTAR, row.ITEM_ID, row.BIRIM_ID, _KULLANICI.DEPO_ID, (int)entity.enum_rows_type.transfer_depo_send, 0, null, row.LOT_NO, row.SKT, null, true, out ikazi, true);
+                set(firma_kod, KULLANICI_ID, ADRES_ID2, row.MIKTAR, row.ITEM_ID, row.BIRIM_ID, _KULLANICI.DEPO_ID, (int)entity.enum_rows_type.transfer_depo_receive, 0, null, row.LOT_NO, row.SKT, null, false, out ikazi, true);
             }
             _msg.success = true;
             _msg.str = "Items were successfully submitted.";

@@ -473,7 +473,7 @@ namespace DORROLOR.data
             KULLANICI _KULLANICI = _KULLANICILAR.get_(KULLANICI_ID);
             int AMBAR_ID = _KULLANICI.DEPO_ID;
             bool SATINALMA = _SIPARIS_B.TUR == 0;
-            int TURU = 3; if (!SATINALMA) { TURU = 7; }
+            int TURU = (int)enum_row_parent_type.order_purchase; if (!SATINALMA) { TURU = (int)enum_row_parent_type.order_sale; }
             _msg = set_validate(firma_kod, KULLANICI_ID, AMBAR_ID, SATINALMA, _F_CLIENT.check_bundle, _F_CLIENT.FSATIRs, _SIPARIS_B, lang);
             if (!_msg.success) { return _msg; }
 
@@ -554,7 +554,7 @@ namespace DORROLOR.data
             KULLANICI _KULLANICI = _KULLANICILAR.get_(user_id);
             int AMBAR_ID = _KULLANICI.DEPO_ID;
             bool SATINALMA = _SIPARIS_B.TUR == 0;
-            int TURU = 3; if (!SATINALMA) { TURU = 7; }
+            int TURU = (int)enum_row_parent_type.order_purchase; if (!SATINALMA) { TURU = (int)enum_row_parent_type.order_sale; }
             _msg = set_validate(firma_kod, user_id, AMBAR_ID, SATINALMA, _waybill.check_bundle, _waybill.items.Select(x => new FSATIR_CLIENT(x)).ToArray(), _SIPARIS_B, lang);
             if (!_msg.success) { return _msg; }
 
@@ -611,7 +611,7 @@ namespace DORROLOR.data
         {
             msg _msg = new msg();
 
-            if (type == 7 || type == 6 || type == 25 || type == 31)
+            if (type == (int)enum_row_parent_type.order_sale || type == (int)enum_row_parent_type.consumption || type == (int)enum_row_parent_type.return_buy || type == (int)enum_row_parent_type.exit)
             {
                 msg msg_2 = set_validate_quantity(firma_kod, AMBAR_ID, items.Select(x => new waybill_item_dto_set(x)).ToList());
                 if (!msg_2.success)
@@ -678,7 +678,7 @@ namespace DORROLOR.data
         {
             msg _msg = new msg();
 
-            if (item_type == 51)
+            if (item_type == (int)enum_rows_type.transfer_depo_send)
             {
                 msg msg_2 = set_validate_quantity(firma_kod, AMBAR_ID1, items);
                 if (!msg_2.success)
@@ -706,7 +706,7 @@ namespace DORROLOR.data
             }
             int DOCUMENT_ID = convert._to_int(q_out.FirstOrDefault().Values.First());
 
-            int lot_inserted = set_transfer_items_v2(firma_kod, KULLANICI_ID, items, DOCUMENT_ID, item_type == 51 ? AMBAR_ID1 : AMBAR_ID2, item_type);
+            int lot_inserted = set_transfer_items_v2(firma_kod, KULLANICI_ID, items, DOCUMENT_ID, item_type == (int)enum_rows_type.transfer_depo_send ? AMBAR_ID1 : AMBAR_ID2, item_type);
 
             _msg.success = true;
 
@@ -737,7 +737,7 @@ namespace DORROLOR.data
 
             dbc_sql.query($@"UPDATE LANRERO_{firma_kod}_FBASLIK SET TERMINAL_ALINDI = 1, ALINMA_ZAMANI = GETDATE(), TESLIM_ALACAK_PERSONEL_ID = {KULLANICI_ID} WHERE ID = {FBASLIK_ID}");
 
-            int lot_inserted = set_transfer_items_v2(firma_kod, KULLANICI_ID, items, FBASLIK_ID, AMBAR_ID, 52);
+            int lot_inserted = set_transfer_items_v2(firma_kod, KULLANICI_ID, items, FBASLIK_ID, AMBAR_ID, (int)enum_rows_type.transfer_depo_receive);
 
             _msg.success = true;
 
@@ -765,7 +765,7 @@ namespace DORROLOR.data
         {
             msg _msg = new msg();
 
-            if (item_type == 31)
+            if (item_type == (int)enum_rows_type.exit)
             {
                 msg msg_2 = set_validate_quantity(firma_kod, AMBAR_ID, items);
                 if (!msg_2.success)
@@ -820,7 +820,7 @@ namespace DORROLOR.data
 
             int SIRA_NO = 1;
             int lot_inserted = 0;
-            int TURU = SATINALMA ? 3 : 7;
+            int TURU = SATINALMA ? (int)enum_rows_type.order_purchase : (int)enum_rows_type.order_sale;
 
             int FSATIR_ID = 0;
             for (int i = 0; i < _F_CLIENT.FSATIRs.Length; i++)
@@ -881,8 +881,8 @@ namespace DORROLOR.data
 
                     if (!String.IsNullOrEmpty(LOT_NO))
                     {
-                        int TURU_2 = 3;
-                        if (!SATINALMA) { TURU_2 = 7; }
+                        int TURU_2 = (int)enum_rows_type.order_purchase;
+                        if (!SATINALMA) { TURU_2 = (int)enum_rows_type.order_sale; }
 
                         if (_F_CLIENT.shipment_ev)
                         {
@@ -918,7 +918,7 @@ namespace DORROLOR.data
 
                     if (ADRES_ID != null)
                     {
-                        bool ikazi = false; _ADRES_SATIRLARI.set(firma_kod, KULLANICI_ID, ADRES_ID, t_miktar, ITEM_ID, BIRIM_ID, AMBAR_ID, SATINALMA ? 3 : 7, FSATIR_ID, SIPARIS_SATIR_ID, LOT_NO, SKT, null, !SATINALMA, out ikazi, true);
+                        bool ikazi = false; _ADRES_SATIRLARI.set(firma_kod, KULLANICI_ID, ADRES_ID, t_miktar, ITEM_ID, BIRIM_ID, AMBAR_ID, SATINALMA ? (int)enum_rows_type.order_purchase : (int)enum_rows_type.order_sale, FSATIR_ID, SIPARIS_SATIR_ID, LOT_NO, SKT, null, !SATINALMA, out ikazi, true);
                     }
                 }
             }
@@ -932,7 +932,7 @@ namespace DORROLOR.data
 
             int SIRA_NO = 1;
             int lot_inserted = 0;
-            int TURU = SATINALMA ? 3 : 7;
+            int TURU = SATINALMA ? (int)enum_rows_type.order_purchase : (int)enum_rows_type.order_sale;
 
             int FSATIR_ID = 0;
             for (int i = 0; i < _waybill.items.Count(); i++)
@@ -993,8 +993,8 @@ namespace DORROLOR.data
 
                     if (!String.IsNullOrEmpty(LOT_NO))
                     {
-                        int TURU_2 = 3;
-                        if (!SATINALMA) { TURU_2 = 7; }
+                        int TURU_2 = (int)enum_rows_type.order_purchase;
+                        if (!SATINALMA) { TURU_2 = (int)enum_rows_type.order_sale; }
 
                         if (_waybill.shipment_ev)
                         {
@@ -1030,7 +1030,7 @@ namespace DORROLOR.data
 
                     if (ADRES_ID != null)
                     {
-                        bool ikazi = false; _ADRES_SATIRLARI.set(firma_kod, KULLANICI_ID, ADRES_ID, t_miktar, ITEM_ID, BIRIM_ID, AMBAR_ID, SATINALMA ? 3 : 7, FSATIR_ID, SIPARIS_SATIR_ID, LOT_NO, SKT, null, !SATINALMA, out ikazi, true);
+                        bool ikazi = false; _ADRES_SATIRLARI.set(firma_kod, KULLANICI_ID, ADRES_ID, t_miktar, ITEM_ID, BIRIM_ID, AMBAR_ID, SATINALMA ? (int)enum_rows_type.order_purchase : (int)enum_rows_type.order_sale, FSATIR_ID, SIPARIS_SATIR_ID, LOT_NO, SKT, null, !SATINALMA, out ikazi, true);
                     }
                 }
             }
@@ -1080,10 +1080,10 @@ namespace DORROLOR.data
                 if (_MALZEME_ROW.SERI_LOT)
                 {
                     int out_;
-                    int TURU_LOT = 3; bool TANIM_YERI_KULLAN = false;
-                    if (TURU == 7) { TURU_LOT = 7; TANIM_YERI_KULLAN = true; }
-                    else if (TURU == 25) { TURU_LOT = 25; TANIM_YERI_KULLAN = true; }
-                    else if (TURU == 24) { TURU_LOT = 24; TANIM_YERI_KULLAN = false; }
+                    int TURU_LOT = (int)enum_rows_type.order_purchase; bool TANIM_YERI_KULLAN = false;
+                    if (TURU == (int)enum_rows_type.order_sale) { TURU_LOT = (int)enum_rows_type.order_sale; TANIM_YERI_KULLAN = true; }
+                    else if (TURU == (int)enum_rows_type.return_buy) { TURU_LOT = (int)enum_rows_type.return_buy; TANIM_YERI_KULLAN = true; }
+                    else if (TURU == (int)enum_rows_type.return_sale) { TURU_LOT = (int)enum_rows_type.return_sale; TANIM_YERI_KULLAN = false; }
 
                     if (String.IsNullOrEmpty(LOT_NO))
                     {
@@ -1128,7 +1128,7 @@ namespace DORROLOR.data
                     SELECT SCOPE_IDENTITY();").FirstOrDefault().Values.First());
 
                 bool TANIM_YERI_KULLAN = false;
-                if (TURU == 51) { TANIM_YERI_KULLAN = true; }
+                if (TURU == (int)enum_rows_type.transfer_depo_send) { TANIM_YERI_KULLAN = true; }
                 if (ADRES_ID != null)
                 {
                     bool ikazi; _ADRES_SATIRLARI.set(firma_kod, KULLANICI_ID, ADRES_ID, t_miktar, ITEM_ID, BIRIM_ID, AMBAR_ID, TURU, FSATIR_ID, null, LOT_NO, "", null, TANIM_YERI_KULLAN, out ikazi, true);
@@ -1174,7 +1174,7 @@ namespace DORROLOR.data
                     SELECT SCOPE_IDENTITY();").FirstOrDefault().Values.First());
 
                 bool TANIM_YERI_KULLAN = false;
-                if (TURU == 31 || TURU == 6) { TANIM_YERI_KULLAN = true; }
+                if (TURU == (int)enum_rows_type.exit || TURU == (int)enum_rows_type.consumption) { TANIM_YERI_KULLAN = true; }
                 
                 if (!String.IsNullOrEmpty(LOT_NO))
                 {
@@ -1353,11 +1353,11 @@ namespace DORROLOR.data
             {
                 int out_;
                 string SKT = _SERILOT.get_SKT(firma_kod, LOT_NO, ITEM_ID, BIRIM_ID, AMBAR_ID1);
-                _SERILOT.save(firma_kod, null, FSATIR_ID_OUT, ITEM_ID, BIRIM_ID, MIKTAR, LOT_NO, AMBAR_ID1, KULLANICI_ID, false, "1", out out_, 51, (LOT_SATIR_NO++).ToString(), 51, SKT);
+                _SERILOT.save(firma_kod, null, FSATIR_ID_OUT, ITEM_ID, BIRIM_ID, MIKTAR, LOT_NO, AMBAR_ID1, KULLANICI_ID, false, "1", out out_, (int)enum_rows_type.transfer_depo_send, (LOT_SATIR_NO++).ToString(), (int)enum_rows_type.transfer_depo_send, SKT);
 
                 if (depo_transfer_fast)
                 {
-                    _SERILOT.save(firma_kod, null, FSATIR_ID_IN, ITEM_ID, BIRIM_ID, MIKTAR, LOT_NO, AMBAR_ID2, KULLANICI_ID, false, "0", out out_, 52, (LOT_SATIR_NO++).ToString(), 52, SKT);
+                    _SERILOT.save(firma_kod, null, FSATIR_ID_IN, ITEM_ID, BIRIM_ID, MIKTAR, LOT_NO, AMBAR_ID2, KULLANICI_ID, false, "0", out out_, (int)enum_rows_type.transfer_depo_receive, (LOT_SATIR_NO++).ToString(), (int)enum_rows_type.transfer_depo_receive, SKT);
                 }
             }
         }
@@ -1434,7 +1434,7 @@ namespace DORROLOR.data
                         string ADRES_KODU = _ADRESLER.get_code_all(ADRES_ID);
                         string ADRES_ISMI = _ADRESLER.get_name_all(ADRES_ID);
                         int BASLIK_TUR_IN = 0;
-                        int BASLIK_TUR_OUT = 52;
+                        int BASLIK_TUR_OUT = (int)enum_rows_type.transfer_depo_receive;
                         string USER_DEPOCU_KODU = "";
                         string BARCODE = "";
                         string SKT = "";
@@ -1456,7 +1456,7 @@ namespace DORROLOR.data
             msg _msg = new msg();
 
             int AMBAR_ID = _KULLANICI.DEPO_ID;
-            int TURU = 2;
+            int TURU = (int)enum_row_parent_type.production;
 
             _msg = set_validate_address(firma_kod, _F_CLIENT.FSATIRs, AMBAR_ID);
             if (!_msg.success) { return _msg; }
@@ -1500,12 +1500,12 @@ namespace DORROLOR.data
 
                 if (!String.IsNullOrEmpty(LOT_NO))
                 {
-                    int out_; _SERILOT.save(firma_kod, null, FSATIR_ID, ITEM_ID, BIRIM_ID, MIKTAR, LOT_NO, AMBAR_ID, KULLANICI_ID, false, "0", out out_, 2, "", TURU, SKT);
+                    int out_; _SERILOT.save(firma_kod, null, FSATIR_ID, ITEM_ID, BIRIM_ID, MIKTAR, LOT_NO, AMBAR_ID, KULLANICI_ID, false, "0", out out_, (int)enum_rows_type.production, "", TURU, SKT);
                 }
                 
                 if (ADRES_ID.HasValue)
                 {
-                    bool ikazi; _ADRES_SATIRLARI.set(firma_kod, KULLANICI_ID, ADRES_ID, MIKTAR, ITEM_ID, BIRIM_ID, AMBAR_ID, 30, FSATIR_ID, null, LOT_NO, SKT, null, false, out ikazi, true);
+                    bool ikazi; _ADRES_SATIRLARI.set(firma_kod, KULLANICI_ID, ADRES_ID, MIKTAR, ITEM_ID, BIRIM_ID, AMBAR_ID, (int)enum_rows_type.entry, FSATIR_ID, null, LOT_NO, SKT, null, false, out ikazi, true);
                 }
             }
         }
@@ -1593,12 +1593,12 @@ namespace DORROLOR.data
                 bool lot_created = false;
                 if (ADRES_ID.HasValue)
                 {
-                    _ADRES_SATIRLARI.set(firma_kod, KULLANICI_ID, ADRES_ID, t_miktar, ITEM_ID, BIRIM_ID, AMBAR_ID.Value, 6, FSATIR_ID, null, LOT_NO, SKT, null, true, out lot_created, true);
+                    _ADRES_SATIRLARI.set(firma_kod, KULLANICI_ID, ADRES_ID, t_miktar, ITEM_ID, BIRIM_ID, AMBAR_ID.Value, (int)enum_rows_type.consumption, FSATIR_ID, null, LOT_NO, SKT, null, true, out lot_created, true);
                 }
 
                 if (LOT == "1" && !lot_created)
                 {
-                    int out_; _SERILOT.save(firma_kod, null, FSATIR_ID, ITEM_ID, BIRIM_ID, t_miktar, LOT_NO, AMBAR_ID.Value, KULLANICI_ID, false, "1", out out_, 6, (++LOT_SATIR_NO).ToString(), 6, SKT);
+                    int out_; _SERILOT.save(firma_kod, null, FSATIR_ID, ITEM_ID, BIRIM_ID, t_miktar, LOT_NO, AMBAR_ID.Value, KULLANICI_ID, false, "1", out out_, (int)enum_rows_type.consumption, (++LOT_SATIR_NO).ToString(), (int)enum_rows_type.consumption, SKT);
                 }
             }
 

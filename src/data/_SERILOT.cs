@@ -485,15 +485,15 @@ namespace DORROLOR.data
         }
 
         public static bool save(string firma_kod, int? SAYIM_SATIR_ID, int? FSATIR_ID, int ITEM_ID, int BIRIM_ID, double MIKTAR, string LOT_NO,
-            int AMBAR_ID, int PERSONEL_ID, bool SATINALMA, string G_C, out int ID, int type = 0, string ACIKLAMA = "", int TURU = 3, string SKT = @"NULL", string OKUNMA_TARIHI = "")
+            int AMBAR_ID, int PERSONEL_ID, bool SATINALMA, string G_C, out int ID, int type = 0, string ACIKLAMA = "", int TURU = (int)entity.enum_rows_type.order_purchase, string SKT = @"NULL", string OKUNMA_TARIHI = "")
         {
             check_firma_kod(firma_kod);
             ID = 0;
             string MIKTAR_ = convert._to_string(MIKTAR);
             string CARI_ = "";
-            if (FSATIR_ID != null && type != 51 && type != 52
-            && type != 2
-            && type != 6)
+            if (FSATIR_ID != null && type != (int)entity.enum_rows_type.transfer_depo_send && type != (int)entity.enum_rows_type.transfer_depo_receive
+            && type != (int)entity.enum_rows_type.production
+            && type != (int)entity.enum_rows_type.consumption)
             {
                 string SIPARIS_SATIR_ID = dbc_sql.query(string.Format(@"SELECT SIPARIS_SATIR_ID FROM LANRERO_{0}_FSATIR WHERE ID = '{1}'", firma_kod, FSATIR_ID)).FirstOrDefault()["SIPARIS_SATIR_ID"].ToString();
                 Dictionary<string, object> SIPARIS_S_row = dbc_sql.query(@"SELECT * FROM LANRERO_" + firma_kod + @"_SIPARIS_S WHERE ID = '" + SIPARIS_SATIR_ID + @"'").FirstOrDefault();
