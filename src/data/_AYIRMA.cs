@@ -37,8 +37,7 @@ namespace DORROLOR.data
             {
                 return null;
             }
-            var _var = result.Select(x => { return new AYIRMA(x, KUTU_NO); });
-            return _var.First();
+            return result.Select(x => { return new AYIRMA(x, KUTU_NO); }).First();
         }
 
         public static separation get_v2(string firma_kod, int AMBAR_ID, string KUTU_NO)
@@ -64,8 +63,7 @@ namespace DORROLOR.data
             {
                 return null;
             }
-            var _var = result.Select(x => { return new separation(x, KUTU_NO); });
-            return _var.First();
+            return result.Select(x => { return new separation(x, KUTU_NO); }).First();
         }
 
         public static List<AYIRMA> get_lot(string firma_kod, int AMBAR_ID, string LOT_NO)

@@ -128,18 +128,18 @@ namespace DORROLOR.data
             firma_kod = sql_identifier(firma_kod);
 
             // id is an int, so it can go into the text without quoting.
-            var rb = DORROLOR.db.dbc_sql.query( $@"
+            var res = DORROLOR.db.dbc_sql.query( $@"
                 SELECT ID AS id, DURUMU AS status, KODU AS code, ACIKLAMASI AS name, VERGINO AS tax_no, VERGIDAIRESI AS tax_zone
                 , TELEFON1 AS phone, EPOSTA AS email, ADRES AS address
                 From LANRERO_{firma_kod}_CARILER
                 WHERE ID = {id}");
 
-            if (rb.Count()== 0)
+            if (res.Count()== 0)
             {
                 return null;
             }
 
-            return new model.customer_self(rb.First());
+            return new model.customer_self(res.First());
 
         }
 

@@ -161,7 +161,7 @@ namespace DORROLOR.data
 
         public static int get_check_party_exp_date()
         {
-            int check_probability_deadline = 0;
+            int check_party_exp_date = 0;
 
             try
             {
@@ -172,12 +172,12 @@ namespace DORROLOR.data
 
                 // The flag is read as an int, so callers get 0 when the table is empty or the read
                 // fails.
-                check_probability_deadline = convert._to_int(dict.Values.First());
+                check_party_exp_date = convert._to_int(dict.Values.First());
             }
             catch (System.Exception)
             {
             }
-            return check_probability_deadline;
+            return check_party_exp_date;
         }
 
         public static string get_announcement()
