@@ -412,7 +412,7 @@ namespace DORROLOR.ctrl
                 }
                 else
                 {
-                    var _SERILOT_VIEWs_address = _BARCODE.get_barcode_malzeme_by_address(_FIRMA.KODU, kodu, (int)AMBAR_ID, scan_all).Where(x => x.AMBAR_ID > 0 && x.MIKTAR > 0).ToList();
+                    var _SERILOT_VIEWs_address = _BARCODE.get_barcode_malzeme_by_address(_FIRMA.KODU, kodu, (int)AMBAR_ID, true).Where(x => x.AMBAR_ID > 0 && x.MIKTAR > 0).ToList();
                     _response_scan_all = new response_scan_all(_FIRMA.KODU,_SERILOT_VIEWs_address, _SERILOT_VIEWs_address.Count() == 1, false);
                 }
             }

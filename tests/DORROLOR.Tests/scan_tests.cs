@@ -96,7 +96,16 @@ namespace DORROLOR.Tests
         public void scan_code_all_gives_where_a_lot_or_a_barcode_is_held()
         {
             using var api = api_("INSERT INTO LANRERO_001_MALZEME (ID, KATEGORI_ID, ANABIRIM_ID, KODU, ACIKLAMASI) VALUES (300, 1, 3001, 'AYRAN', 'Ayran');"
-                + "INSERT INTO LANRERO_001_BARKOD (ID, ITEM_ID, BIRIM_ID, BARKOD) VALUES (4, 300, 3001, '8690003000300');");
+                + "INSERT INTO LANRERO_001_BARKOD (ID, ITEM_ID, BIRIM_ID, BARKOD) VALUES (4, 300, 3001, '8690003000300');"
+                + "INSERT INTO LANRERO_001_MALZEME (ID, KATEGORI_ID, ANABIRIM_ID, KODU, ACIKLAMASI) VALUES (400, 1, 4001, 'YOGURT', 'Yogurt');"
+                + "INSERT INTO LANRERO_001_MALZEME_BIRIMI (ID, ITEM_ID, KODU, ANABIRIM, CARPAN1, CARPAN2) VALUES (4001, 400, 'ADET', 1, 1, 1);"
+                + "INSERT INTO LANRERO_001_BARKOD (ID, ITEM_ID, BIRIM_ID, BARKOD) VALUES (5, 400, 4001, '8690004000400');"
+                + "INSERT INTO LANRERO_001_FSATIR (BASLIK_ID, AMBAR_ID, TURU, ITEM_ID, BIRIM_ID, MIKTAR, CARPAN1, CARPAN2) VALUES (1, 1, 3, 400, 4001, 72, 1, 1);"
+                + "INSERT INTO LANRERO_BOLUMLER (ID, KAT_ID, KODU, ACIKLAMASI, BARKOD) VALUES (10, 1, 'B0', 'Raf 0', 'RAF-10');"
+                + "INSERT INTO LANRERO_001_ADRES_SATIRLARI (ADRESID, AMBAR_ID, ITEM_ID, BIRIM_ID, LOT_NO, MIKTAR, G_C, CARPAN1, CARPAN2, TURU) VALUES (10, 1, 400, 4001, '', 12, 0, 1, 1, 3);"
+                + "INSERT INTO LANRERO_001_ADRES_SATIRLARI (ADRESID, AMBAR_ID, ITEM_ID, BIRIM_ID, LOT_NO, MIKTAR, G_C, CARPAN1, CARPAN2, TURU) VALUES (10, 1, 400, 4001, '', 12, 1, 1, 1, 7);"
+                + "INSERT INTO LANRERO_001_ADRES_SATIRLARI (ADRESID, AMBAR_ID, ITEM_ID, BIRIM_ID, LOT_NO, MIKTAR, G_C, CARPAN1, CARPAN2, TURU) VALUES (11, 1, 400, 4001, '', 42, 0, 1, 1, 3);"
+                + "INSERT INTO LANRERO_001_ADRES_SATIRLARI (ADRESID, AMBAR_ID, ITEM_ID, BIRIM_ID, LOT_NO, MIKTAR, G_C, CARPAN1, CARPAN2, TURU) VALUES (12, 1, 400, 4001, '', 30, 0, 1, 1, 3);");
             var lot = api_client.data(api.call("scan_code_all", new { kodu = "L100" }));
             Assert.True((bool)lot["is_party"]);
             Assert.Equal("L100", (string)lot["party"]["LOT_NO"]);
@@ -106,6 +115,8 @@ namespace DORROLOR.Tests
             Assert.Equal("Sut 1L", (string)at["ACIKLAMASI"]);
             Assert.Equal("Raf 2", (string)at["ADRES"]);
             Assert.Equal(20, (double)at["MIKTAR"]);
+            var shelves = api_client.data(api.call("scan_code_all", new { kodu = "8690004000400", AMBAR_ID = 1 }))["depot_items"];
+            Assert.Equal(new[] { ("Raf 1", 42.0), ("Raf 2", 30.0) }, shelves.Select(x => ((string)x["ADRES"], (double)x["MIKTAR"])).OrderBy(x => x.Item1).ToArray());
             Assert.Equal("Invalid barcode number or product with 0 amount", (string)api.call("scan_code_all", new { kodu = "8690003000300", scan_all = true })["str"]);
         }
 
